@@ -1,0 +1,121 @@
+using System;
+using System.Runtime.ExceptionServices;
+
+#pragma warning disable 1591
+
+namespace Interlayer.Connections
+{
+    /// <summary>
+    /// Сведения о подключении к MySQL
+    /// </summary>
+    [Serializable]
+    public class MySQLInterlayerConnectionInfo : InterlayerConnectionInfo
+    {
+        /// <summary>
+        /// Указатель на неуправляемую структуру, содержащую сведения о подключении с использованием SSH протокола
+        /// </summary>
+        [NonSerialized]
+        public unsafe CFDSSHTunnelInfo* _SSHInfo;
+
+        /// <summary>
+        /// Указатель на неуправляемую структуру, содержащую сведения о подключении с использованием защищенного канала
+        /// </summary>
+        [NonSerialized]
+        public unsafe CFDSSLInfo* _SSLInfo;
+
+        /// <summary>
+        /// Используются ли сведения о подключении с использованием SSH протокола
+        /// </summary>
+        [NonSerialized]
+        public bool _bUseSSH;
+
+        /// <summary>
+        /// Используются ли сведения о подключении с использованием защищенного канала
+        /// </summary>
+        [NonSerialized]
+        public bool _bUseSSL;
+
+        /// <summary>
+        /// Сведения о подключении с использованием протокола SSH
+        /// </summary>
+        [NonSerialized]
+        public IntelayerSSH _interlayerSSH;
+
+        /// <summary>
+        /// Сведения о подключении с использованием защищенного канала
+        /// </summary>
+        [NonSerialized]
+        public InterlayerSSL _interlayerSSL;
+
+        /// <summary>
+        /// Конструктор класса
+        /// </summary>
+        /// <param name="source">Указатель на объект, с полями которого будет инициализирован данный объект. 
+        /// Объект должен быть соответствующего типа</param>
+        public MySQLInterlayerConnectionInfo(InterlayerConnectionInfo source)
+            : base(source)
+        {
+            try
+            {
+                // source must be a MySQLInterlayerConnectionInfo; otherwise the cast throws, and
+                // this object is disposed before the exception is rethrown. The SSH and SSL
+                // objects are shared with the source by reference, not copied.
+                this._interlayerSSH = ((MySQLInterlayerConnectionInfo)source)._interlayerSSH;
+                this._interlayerSSL = ((MySQLInterlayerConnectionInfo)source)._interlayerSSL;
+
+                // Loading runs after the SSH and SSL references are taken, so they are already set
+                // when it runs.
+                LoadConnectionInfo();
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Возвращает копию информации о сеансе.
+        /// </summary>
+        /// <returns>Копия информации о сеансе.</returns>
+        public override InterlayerConnectionInfo Clone()
+        {
+            // The clone shares the SSH and SSL objects with this instance, since the constructor
+            // copies only references.
+            return new MySQLInterlayerConnectionInfo(this);
+        }
+
+        /// <summary>
+        /// Освобождает ресурсы, используемые объектом
+        /// </summary>
+        /// <param name="disposing">Если равно true, то производится окончательная очистка объекта</param>
+        [HandleProcessCorruptedStateExceptions]
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                // Base cleanup sits in finally so it still runs if cleanup added to the try block
+                // throws.
+                try
+                {
+                }
+
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            else
+            {
+                try
+                {
+                }
+
+                finally
+                {
+                    base.Dispose(false);
+                }
+            }
+        }
+    }
+}
