@@ -110,7 +110,7 @@ namespace Interlayer
       try
       {
         // Allocates 32 bytes of native memory for the variant before it is constructed.
-        CFDVariant* value = (CFDVariant*)Module1.@new(32);
+        CFDVariant* value = (CFDVariant*)NativeMethods.New(32);
         // Stays false until construction returns, so the finally block frees the buffer only when
         // the conversion or the native call throws; on success the caller takes ownership of the
         // returned pointer.
@@ -137,7 +137,7 @@ namespace Interlayer
         {
           if (!constructed)
           {
-            Module1.delete(value);
+            NativeMethods.Delete(value);
           }
         }
       }
@@ -171,7 +171,7 @@ namespace Interlayer
 
       try
       {
-        CFDVariant* value = (CFDVariant*)Module1.@new(32);
+        CFDVariant* value = (CFDVariant*)NativeMethods.New(32);
         bool constructed = false;
 
         try
@@ -194,7 +194,7 @@ namespace Interlayer
         {
           if (!constructed)
           {
-            Module1.delete(value);
+            NativeMethods.Delete(value);
           }
         }
       }
@@ -224,7 +224,7 @@ namespace Interlayer
 
       try
       {
-        CFDVariant* value = (CFDVariant*)Module1.@new(32);
+        CFDVariant* value = (CFDVariant*)NativeMethods.New(32);
         bool constructed = false;
 
         try
@@ -247,7 +247,7 @@ namespace Interlayer
         {
           if (!constructed)
           {
-            Module1.delete(value);
+            NativeMethods.Delete(value);
           }
         }
       }
@@ -278,7 +278,7 @@ namespace Interlayer
 
       try
       {
-        CFDVariant* value = (CFDVariant*)Module1.@new(32);
+        CFDVariant* value = (CFDVariant*)NativeMethods.New(32);
         bool constructed = false;
 
         try
@@ -301,7 +301,7 @@ namespace Interlayer
         {
           if (!constructed)
           {
-            Module1.delete(value);
+            NativeMethods.Delete(value);
           }
         }
       }
@@ -330,7 +330,7 @@ namespace Interlayer
 
       try
       {
-        CFDVariant* value = (CFDVariant*)Module1.@new(32);
+        CFDVariant* value = (CFDVariant*)NativeMethods.New(32);
         bool constructed = false;
 
         try
@@ -353,7 +353,7 @@ namespace Interlayer
         {
           if (!constructed)
           {
-            Module1.delete(value);
+            NativeMethods.Delete(value);
           }
         }
       }
@@ -383,7 +383,7 @@ namespace Interlayer
 
       try
       {
-        CFDVariant* value = (CFDVariant*)Module1.@new(32);
+        CFDVariant* value = (CFDVariant*)NativeMethods.New(32);
         bool constructed = false;
 
         try
@@ -404,7 +404,7 @@ namespace Interlayer
         {
           if (!constructed)
           {
-            Module1.delete(value);
+            NativeMethods.Delete(value);
           }
         }
       }

@@ -27,6 +27,28 @@ namespace Interlayer {
         private string _Default;
         public unsafe CFDFieldInfo* _CFieldInfo;
 
+        /// <summary>
+        /// Mirrors the native field; the SQL type string adds the length and scale that the type has.
+        /// </summary>
+        public unsafe ILFieldInfo(CFDFieldInfo* pFieldInfo) {
+            _CFieldInfo = pFieldInfo;
+            _fieldName = pFieldInfo->m_Object.m_strName.ToString();
+            _HaveLength = pFieldInfo->m_bHaveLength;
+            _NeedLength = pFieldInfo->m_bNeedLength;
+            _HaveScale = pFieldInfo->m_bHaveScale;
+            _HaveDefault = pFieldInfo->m_bHaveDefault;
+            _DataType = pFieldInfo->m_nType;
+            _dataTypeCategories = pFieldInfo->m_nCategory;
+            _SQLType = pFieldInfo->m_strSQLType.ToString();
+            _SQLLength = pFieldInfo->m_nLength;
+            _SQLScale = pFieldInfo->m_nScale;
+            _SQLTypeString = _HaveLength ? _SQLType + "(" + _SQLLength + (_HaveScale ? "," + _SQLScale : "") + ")" : _SQLType;
+            _NULLable = pFieldInfo->m_bNullable;
+            _Unsigned = pFieldInfo->m_bUnsigned;
+            _AutoIncrement = pFieldInfo->m_bAutoIncrement;
+            _Default = pFieldInfo->m_strDefault.ToString();
+        }
+
         public unsafe CFDFieldInfo* CFieldInfo { get { return _CFieldInfo; } }
         public bool IsHaveLength { get { return _HaveLength; } }
         public string FieldName { get { return _fieldName; } }
@@ -330,6 +352,28 @@ namespace Interlayer {
         public Page GetDataPage() {
             return _page;
         }
+        /// <summary>
+        /// Loads rows _lowIndex to _highIndex of the recordset into a new page, a DataCacheList per
+        /// row with a DataCacheItem per field, and signals _loadDataEvent at the end, also when the
+        /// loading is stopped.
+        /// </summary>
+        public unsafe void LoadData() {
+            try {
+                _page = new Page(_pageIndex, _lowIndex, _highIndex);
+                for (int row = _lowIndex; row <= _highIndex; row++) {
+                    _cacheRow = new DataCacheList();
+                    for (int column = 0; column < _pRecordset->m_nFieldCount; column++) {
+                        _cacheItem = new DataCacheItem();
+                        _cacheItem.AddValue(column, CFDVariant.ToObject(_pRecordset->GetValue(row, column)));
+                        _cacheRow.AddCache(_cacheItem);
+                    }
+                    _page.AddCacheRow(_cacheRow);
+                    _ReadRowCount++;
+                }
+            } finally {
+                _loadDataEvent.Set();
+            }
+        }
         protected virtual void Dispose(bool disposing) {
             if (disposing) {
                 ReleaseLoadDataEvent();
@@ -348,6 +392,32 @@ namespace Interlayer {
         private ColumnType _type;
         private bool _isReadOnly;
         private IlDataTypes _ilDataType;
+
+        /// <summary>
+        /// The column of a field: booleans as check boxes, binary values as images, dates and times
+        /// as dates, the others as text; an autoincrement column is read only.
+        /// </summary>
+        public unsafe TableColumn(CFDFieldInfo* pFieldInfo) {
+            _name = pFieldInfo->m_Object.m_strName.ToString();
+            _sqlType = pFieldInfo->m_strSQLType.ToString();
+            _dtType = (int)pFieldInfo->m_nType;
+            _ilDataType = (IlDataTypes)pFieldInfo->m_nType;
+            _isReadOnly = pFieldInfo->m_bAutoIncrement;
+            switch (pFieldInfo->m_nType) {
+                case DataTypes.fdBoolean:
+                    _type = ColumnType.CHECKBOX;
+                    break;
+                case DataTypes.fdBinary:
+                    _type = ColumnType.IMAGE;
+                    break;
+                case DataTypes.fdDateTime:
+                    _type = ColumnType.DATE;
+                    break;
+                default:
+                    _type = ColumnType.TEXTBOX;
+                    break;
+            }
+        }
 
         public string GetName() {
             return _name;

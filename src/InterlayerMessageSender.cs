@@ -16,7 +16,7 @@ namespace Interlayer
         /// <param name="type">Тип сообщения.</param>
         /// <returns>Ответ  на диалоговые сообщения для обрабатываемых сообщений.</returns>
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        public unsafe delegate MessageResult MessageSenderDelegateCLI(AtlStringBuffer* strErrorString, MessageType type);
+        public unsafe delegate MessageResult MessageSenderDelegateCLI(ATL.CString* strErrorString, MessageType type);
 
         /// <summary>
         /// Делегат для вывода сообщения пользователю.
@@ -42,7 +42,7 @@ namespace Interlayer
         /// <param name="strErrorString">Сообщение об ошибке.</param>
         /// <param name="type">Тип сообщения.</param>
         /// <returns>Ответ на сообщение.</returns>
-        public static unsafe MessageResult MessageSenderFunk(AtlStringBuffer* strErrorString, MessageType type)
+        public static unsafe MessageResult MessageSenderFunk(ATL.CString* strErrorString, MessageType type)
         {
             MessageResult result = default(MessageResult);
             MessageBoxIcon icon = default(MessageBoxIcon);
@@ -66,7 +66,7 @@ namespace Interlayer
             }
 
             // The native text is copied into a managed string before any handler sees it.
-            string text = new string(NativeMethods.GetStringBuffer((AtlStringHandle*)strErrorString));
+            string text = new string(strErrorString->GetString());
             // Copying the event to a local keeps it from turning null between the check and the
             // call.
             MessageSenderEventHandler handler = MessageSenderEvent;

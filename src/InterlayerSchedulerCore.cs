@@ -1,5 +1,4 @@
 using System.Runtime.InteropServices;
-using Interlayer.Log;
 using Interlayer.Settings;
 
 /// <summary>
@@ -9,6 +8,8 @@ using Interlayer.Settings;
 [StructLayout(LayoutKind.Sequential, Size = 8)]
 internal unsafe struct CSchedulerAccountInfo
 {
+    public ATL.CString m_strAccountName;
+
     // Methods
     public static void Assign(CSchedulerAccountInfo* target, CSchedulerAccountInfo* source)
     {
@@ -27,6 +28,9 @@ internal unsafe struct CSchedulerAccountInfo
 [StructLayout(LayoutKind.Sequential, Size = 20)]
 internal unsafe struct CSchedulerApplicationInfo
 {
+    public ATL.CString m_strPath;
+    public ATL.CString m_strFilePath;
+
     // Methods
     public static void Assign(CSchedulerApplicationInfo* target, CSchedulerApplicationInfo* source)
     {
@@ -46,6 +50,11 @@ internal unsafe struct CSchedulerApplicationInfo
 [StructLayout(LayoutKind.Sequential, Size = 120)]
 internal unsafe struct CSchedulerTask
 {
+    public ATL.CString m_strName;
+    public CSchedulerApplicationInfo m_ApplicationInfo;
+    public CSchedulerAccountInfo m_AccountInfo;
+    public _TASK_TRIGGER m_Trigger;
+
     // Methods
     public static void Assign(CSchedulerTask* target, CSchedulerTask* source)
     {

@@ -25,7 +25,7 @@ internal partial class Module1
         {
             do
             {
-                aox((ATL.at*)((nint)p + 8));
+                aox((ATL.CString*)((nint)p + 8));
                 p = *(au.CNode**)p;
             }
             while (p != null);
@@ -40,13 +40,13 @@ internal partial class Module1
         *(int*)((nint)e + 20) = 0;
     }
 
-    unsafe internal static void DeletePointer(void* p) => delete(p);
+    unsafe internal static void DeletePointer(void* p) => NativeMethods.Delete(p);
 
-    unsafe internal static void FilterExceptionDestroy(Interlayer.Options.InterlayerFilterException* e) => aox((ATL.at*)e);
+    unsafe internal static void FilterExceptionDestroy(Interlayer.Options.InterlayerFilterException* e) => aox((ATL.CString*)e);
 
     unsafe internal static Interlayer.Options.InterlayerFilterException* FilterExceptionAssign(Interlayer.Options.InterlayerFilterException* e, Interlayer.Options.InterlayerFilterException* i)
     {
-        aor((ATL.at*)e, (ATL.at*)i);
+        aor((ATL.CString*)e, (ATL.CString*)i);
         return e;
     }
 
@@ -55,7 +55,7 @@ internal partial class Module1
         aqz(e);
         if ((i & 1) == 0x1)
         {
-            delete(e);
+            NativeMethods.Delete(e);
         }
         return e;
     }
@@ -144,13 +144,13 @@ internal partial class Module1
         if (*(int*)e != 0)
         {
             ars((std._Container_base0*)e);
-            var i = *(ATL.at**)((nint)e + 4);
-            for (ATL.at* n = *(ATL.at**)e; n != i; n = (ATL.at*)((nint)n + 4))
+            var i = *(ATL.CString**)((nint)e + 4);
+            for (ATL.CString* n = *(ATL.CString**)e; n != i; n = (ATL.CString*)((nint)n + 4))
             {
                 aox(n);
             }
 
-            delete(*(void**)e);
+            NativeMethods.Delete(*(void**)e);
         }
 
         *(int*)e = 0;
@@ -164,7 +164,7 @@ internal partial class Module1
     {
         if (16u <= (uint)*(int*)((nint)e + 20))
         {
-            delete(*(void**)e);
+            NativeMethods.Delete(*(void**)e);
         }
 
         *(int*)((nint)e + 20) = 0xf;
@@ -177,7 +177,7 @@ internal partial class Module1
         if (*(int*)e != 0)
         {
             ars((std._Container_base0*)e);
-            delete(*(void**)e);
+            NativeMethods.Delete(*(void**)e);
         }
 
         *(int*)e = 0;
@@ -327,9 +327,9 @@ internal partial class Module1
         return r;
     }
 
-    unsafe internal static void ApplicationInfoSetPath(CSchedulerApplicationInfo* e, ATL.at* strPath) => aox(strPath);
+    unsafe internal static void ApplicationInfoSetPath(CSchedulerApplicationInfo* e, ATL.CString* strPath) => aox(strPath);
 
-    unsafe internal static void ApplicationInfoSetFilePath(CSchedulerApplicationInfo* e, ATL.at* strFilePath) => aox(strFilePath);
+    unsafe internal static void ApplicationInfoSetFilePath(CSchedulerApplicationInfo* e, ATL.CString* strFilePath) => aox(strFilePath);
 
     unsafe internal static CSchedulerTaskInfo* TaskInfoInit(CSchedulerTaskInfo* e) => e;
 
@@ -382,7 +382,7 @@ internal partial class Module1
 
     unsafe internal static int SchedulerServiceCheck(CSchedulerService* e) => 1;
 
-    unsafe internal static bool StringsEqual(ATL.at* str1, ATL.at* str2) => asn(str1, aoq((ATL.aw*)str2)) == 0 ? true : false;
+    unsafe internal static bool StringsEqual(ATL.CString* str1, ATL.CString* str2) => asn(str1, str2->GetString()) == 0 ? true : false;
 
     unsafe internal static void TaskListRemoveAll(cr* e)
     {
@@ -1022,11 +1022,11 @@ internal partial class Module1
         return true;
     }
 
-    unsafe internal static void SessionManagerExceptionDestroy(CA2MSessionManagerException* e) => aox((ATL.at*)e);
+    unsafe internal static void SessionManagerExceptionDestroy(CA2MSessionManagerException* e) => aox((ATL.CString*)e);
 
     unsafe internal static CA2MSessionManagerException* SessionManagerExceptionAssign(CA2MSessionManagerException* e, CA2MSessionManagerException* i)
     {
-        aor((ATL.at*)e, (ATL.at*)i);
+        aor((ATL.CString*)e, (ATL.CString*)i);
         return e;
     }
 

@@ -1,9 +1,5 @@
 using System;
-using CommonResourcesSharp.CallFuncAPI2D;
-using CommonResourcesSharp.CustomerManagement;
-using CommonResourcesSharp.Support;
 using System.Security;
-using CommonResourcesSharp.Core;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 
@@ -28,18 +24,8 @@ namespace Interlayer.Connections
         }
 
         public AccessInterlayerConnectionInfo()
+            : this(new IntPtr(0))
         {
-            try
-            {
-                using (AccessInterlayerConnectionInfo aNewObj = new AccessInterlayerConnectionInfo(new IntPtr(0)))
-                {
-                }
-            }
-            catch
-            {
-                base.Dispose(true);
-                throw;
-            }
         }
         #region Members
         public override void LoadConnectionInfo()

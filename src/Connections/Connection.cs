@@ -1,7 +1,4 @@
 using System;
-using CommonResourcesSharp.CallFuncAPI2D;
-using CommonResourcesSharp.CustomerManagement;
-using CommonResourcesSharp.Support;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 using System.Security;

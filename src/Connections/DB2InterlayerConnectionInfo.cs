@@ -1,5 +1,4 @@
 using System;
-using CommonResourcesSharp.Core;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 
@@ -8,6 +7,24 @@ namespace Interlayer.Connections
     [Serializable]
     public class DB2InterlayerConnectionInfo : InterlayerConnectionInfo
     {
+        /// <summary>
+        /// Конструктор класса
+        /// </summary>
+        /// <param name="_handle">Дескриптор окна, которому закрепляется данный объект</param>
+        public DB2InterlayerConnectionInfo(IntPtr _handle)
+            : base(_handle)
+        {
+            try
+            {
+                LoadConnectionInfo();
+            }
+            catch
+            {
+                base.Dispose(true);
+                throw;
+            }
+        }
+
         /// <summary>
         /// Loads the DB2 settings after the base copy; if loading throws, the object is disposed
         /// and the exception rethrown.

@@ -1,5 +1,4 @@
 using System;
-using CommonResourcesSharp.Core;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 
@@ -27,18 +26,8 @@ namespace Interlayer.Connections
         }
 
         public FirebirdInterlayerConnectionInfo()
+            : this(new IntPtr(0))
         {
-            try
-            {
-                using (FirebirdInterlayerConnectionInfo aNewObj = new FirebirdInterlayerConnectionInfo(new IntPtr(0)))
-                {
-                }
-            }
-            catch
-            {
-                base.Dispose(true);
-                throw;
-            }
         }
         #region Members
         public override void LoadConnectionInfo()

@@ -1,5 +1,4 @@
 using System;
-using CommonResourcesSharp.Core;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 
@@ -27,18 +26,8 @@ namespace Interlayer.Connections
         }
 
         public InterbaseInterlayerConnectionInfo()
+            : this(new IntPtr(0))
         {
-            try
-            {
-                using (InterbaseInterlayerConnectionInfo aNewObj = new InterbaseInterlayerConnectionInfo(new IntPtr(0)))
-                {
-                }
-            }
-            catch
-            {
-                base.Dispose(true);
-                throw;
-            }
         }
         #region Members
         public override void LoadConnectionInfo()

@@ -1,16 +1,10 @@
 using System;
 using System.Collections.Generic;
-using CommonResourcesSharp.CallFuncAPI2D;
-using CommonResourcesSharp.CustomerManagement;
-using CommonResourcesSharp.Support;
 using System.Security;
-using CommonResourcesSharp.Core;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 using System.Resources;
-using Interlayer.Actions;
 using System.Windows.Forms;
-using XMLResources;
 
 namespace Interlayer.Connections
 {
@@ -349,23 +343,23 @@ namespace Interlayer.Connections
             _dumpLineFeedChars = "\r\n";
             _mySqlDumpVersionNew = true;
 
-            // The session manager is allocated natively and then handed to Module1.afk; if that
+            // The session manager is allocated natively and then handed to ConstructSessionManager; if that
             // call throws, the raw allocation is deleted here and the exception rethrown, so no
             // native block leaks from a failed constructor.
             CA2MSessionManager* c2M = null;
-            c2M = (CA2MSessionManager*)Module1.@new(0x54U);
+            c2M = (CA2MSessionManager*)NativeMethods.New(0x54U);
             try
             {
                 if (c2M != null)
                 {
-                    m_SessionManager = Module1.afk(c2M);
+                    m_SessionManager = NativeMethods.ConstructSessionManager(c2M);
                 }
                 else
                     m_SessionManager = null;
             }catch
             {
                 if (c2M != null)
-                    Module1.delete(c2M);
+                    NativeMethods.Delete(c2M);
                 throw;
             }
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.ExceptionServices;
-using CommonResources;
 
 #pragma warning disable 1591
 
@@ -68,12 +67,8 @@ namespace Interlayer.Connections
         /// Конструктор класса
         /// </summary>
         public InterlayerConnections()
+            : this(new IntPtr(0))
         {
-            // The temporary instance is created with a zero window handle and disposed at the end
-            // of the using block.
-            using (InterlayerConnections tempConnections = new InterlayerConnections(new IntPtr(0)))
-            {
-            }
         }
 
         /// <summary>
@@ -87,7 +82,7 @@ namespace Interlayer.Connections
             this.m_connectionsList = new List<InterlayerConnectionInfo>();
             // The block comes from native allocation, not the managed heap. If allocation returns
             // null, m_SessionManager stays null and no native constructor runs.
-            CA2MSessionManager* sessionManager = (CA2MSessionManager*)NativeMethods.Allocate(84U);
+            CA2MSessionManager* sessionManager = (CA2MSessionManager*)NativeMethods.New(84U);
             try
             {
                 m_SessionManager = (sessionManager != null ? NativeMethods.ConstructSessionManager(sessionManager) : null);
@@ -96,7 +91,7 @@ namespace Interlayer.Connections
             {
                 // If the native constructor throws, the raw block is freed before rethrowing, so
                 // it is not leaked.
-                NativeMethods.Free(sessionManager);
+                NativeMethods.Delete(sessionManager);
                 throw;
             }
         }

@@ -14,6 +14,24 @@ namespace Interlayer.Connections
         /// <summary>
         /// Конструктор класса
         /// </summary>
+        /// <param name="_handle">Дескриптор окна, которому закрепляется данный объект</param>
+        public InterlayerPostgresDumpConnectionInfo(IntPtr _handle)
+            : base(_handle)
+        {
+            try
+            {
+                LoadConnectionInfo();
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Конструктор класса
+        /// </summary>
         /// <param name="source">Указатель на объект, с полями которого будет инициализирован данный объект. 
         /// Объект должен быть соответствующего типа</param>
         public InterlayerPostgresDumpConnectionInfo(InterlayerConnectionInfo source)
@@ -39,7 +57,7 @@ namespace Interlayer.Connections
         {
             // The product type is assigned before the base load so it is in place when that method
             // runs.
-            _ProductType = ProductDatabase.mySQLDump;
+            _ProductType = ProductDatabase.postgreSQLDump;
 
             base.LoadConnectionInfo();
         }

@@ -15,6 +15,24 @@ namespace Interlayer.Connections
         /// <summary>
         /// Конструктор класса
         /// </summary>
+        /// <param name="_handle">Дескриптор окна, которому закрепляется данный объект</param>
+        public MSSQLInterlayerConnectionInfo(IntPtr _handle)
+            : base(_handle)
+        {
+            try
+            {
+                LoadConnectionInfo();
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Конструктор класса
+        /// </summary>
         /// <param name="source">Указатель на объект, с полями которого будет инициализирован данный объект. 
         /// Объект должен быть соответствующего типа</param>
         public MSSQLInterlayerConnectionInfo(InterlayerConnectionInfo source)

@@ -57,6 +57,31 @@ namespace Interlayer.Connections
         /// <summary>
         /// Конструктор класса
         /// </summary>
+        /// <param name="_handle">Дескриптор окна, которому закрепляется данный объект</param>
+        public unsafe PostgreSQLInterlayerConnectionInfo(IntPtr _handle)
+            : base(_handle)
+        {
+            try
+            {
+                _ProductType = ProductDatabase.postgre;
+                _SSHInfo = (CFDSSHTunnelInfo*)NativeMethods.New((uint)sizeof(CFDSSHTunnelInfo));
+                _SSLInfo = (CFDSSLInfo*)NativeMethods.New((uint)sizeof(CFDSSLInfo));
+                _interlayerSSH = new IntelayerSSH();
+                _interlayerSSH.m_TunnelInfo = _SSHInfo;
+                _interlayerSSL = new InterlayerSSL();
+                _interlayerSSL.m_SSLInfo = _SSLInfo;
+                LoadConnectionInfo();
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Конструктор класса
+        /// </summary>
         /// <param name="source">Указатель на объект, с полями которого будет инициализирован данный объект. 
         /// Объект должен быть соответствующего типа</param>
         public PostgreSQLInterlayerConnectionInfo(InterlayerConnectionInfo source)

@@ -16,20 +16,8 @@ namespace Interlayer.Connections
         /// Конструктор класса
         /// </summary>
         public SQLiteInterlayerConnectionInfo()
+            : this(new IntPtr(0))
         {
-            try
-            {
-                // The temporary instance is built and disposed at once, and nothing from it is
-                // kept. If building it throws, this object is disposed and the exception rethrown.
-                using (SQLiteInterlayerConnectionInfo tempConnectionInfo = new SQLiteInterlayerConnectionInfo(new IntPtr(0)))
-                {
-                }
-            }
-            catch
-            {
-                Dispose();
-                throw;
-            }
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ namespace ExporterAPI {
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
     using Interlayer;
+    using Interlayer.Connections;
 
     /// <summary>
     /// Owns a natively laid out settings block on the unmanaged heap.
@@ -73,7 +74,7 @@ namespace ExporterAPI {
             _fdSettings->TextQualifier = (TextQualifiers)val;
         }
         public unsafe void SetDbType(ProductDatabase productDb) {
-            DBTypes dbType = ConvertDBTypes.GetDBType(productDb);
+            DBTypes dbType = new InterlayerConnectionInfo().GetDBType(productDb);
             _fdSettings->DbType = dbType;
         }
         public unsafe void SetDateOrder(ILDateOrders val) {
@@ -121,6 +122,23 @@ namespace ExporterAPI {
         private WriteTimeLeftStatusDelegate timeLeftStatusFnDelegate;
         private ExportingFinishedDelegate exportFinishFnDelegate;
         public List<int> _recordRange;
+
+        /// <summary>
+        /// Creates the native exporter over the recordset, the settings and the output file, and
+        /// hands it the three callbacks.
+        /// </summary>
+        public unsafe ILExporter(ILRecordset recordset, ILExporterSettings settings, string outFile) {
+            _ilRecordset = recordset;
+            _ilSettings = settings;
+            _fdExpSet = settings.GetFdSettings();
+            _recordRange = new List<int>();
+            writeLogFnDelegate = new WriteLogDelegate(WriteLog);
+            timeLeftStatusFnDelegate = new WriteTimeLeftStatusDelegate(WriteTimeLeftLog);
+            exportFinishFnDelegate = new ExportingFinishedDelegate(ExportingFinishedMessage);
+            fnPointer = Marshal.GetFunctionPointerForDelegate(writeLogFnDelegate);
+            _fdExporter = FDExporter.New(recordset.GetFdRecordset(), _fdExpSet, outFile, fnPointer,
+                Marshal.GetFunctionPointerForDelegate(timeLeftStatusFnDelegate), Marshal.GetFunctionPointerForDelegate(exportFinishFnDelegate));
+        }
 
         public event EventHandler ConvertationLogChanged;
         public event EventHandler TimeLeftStatusChanged;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Runtime.ExceptionServices;
+using Interlayer.Settings;
 
 namespace Interlayer.Options
 {
@@ -15,6 +16,16 @@ namespace Interlayer.Options
         private unsafe CFDDatabaseInfo* m_pStructureCurrent;
         private DBTypes m_iDbTypeDest;
         public List<string> _stringMapList;
+
+        /// <summary>
+        /// Also takes the element's object as the current database structure.
+        /// </summary>
+        public override unsafe bool Load(CILTreeElement pElement, InterlayerSettings settings)
+        {
+            base.Load(pElement, settings);
+            m_pStructureCurrent = (CFDDatabaseInfo*)pElement.m_pObject;
+            return true;
+        }
 
         public unsafe bool GetUseHistoryTableForSync()
         {
@@ -37,7 +48,7 @@ namespace Interlayer.Options
         }
 
         /// <summary>
-        /// Runs asw on every table, then on each table's fields, indexes and foreign keys, and
+        /// Runs CutObjectName on every table, then on each table's fields, indexes and foreign keys, and
         /// finally on all queries; it does nothing while no element is loaded.
         /// </summary>
         public unsafe void CutAllName()
@@ -54,7 +65,7 @@ namespace Interlayer.Options
                     {
                         CFDTableInfo* tableData = tableNext->m_pData;
 
-                        Module1.asw((CFDObjectInfo*)tableData);
+                        NativeMethods.CutObjectName((CFDObjectInfo*)tableData);
 
                         // Moves to the next table before the inner lists are walked; tableData
                         // stays valid for those walks.
@@ -66,7 +77,7 @@ namespace Interlayer.Options
                         {
                             do
                             {
-                                Module1.asw(fieldNext->m_pData);
+                                NativeMethods.CutObjectName(fieldNext->m_pData);
 
                                 fieldNext = fieldNext->m_pNextPosition;
                             }
@@ -79,7 +90,7 @@ namespace Interlayer.Options
                         {
                             do
                             {
-                                Module1.asw(indexNext->m_pData);
+                                NativeMethods.CutObjectName(indexNext->m_pData);
 
                                 indexNext = indexNext->m_pNextPosition;
                             }
@@ -92,7 +103,7 @@ namespace Interlayer.Options
                         {
                             do
                             {
-                                Module1.asw(forKeyNext->m_pData);
+                                NativeMethods.CutObjectName(forKeyNext->m_pData);
 
                                 forKeyNext = forKeyNext->m_pNextPosition;
                             }
@@ -108,7 +119,7 @@ namespace Interlayer.Options
                 {
                     do
                     {
-                        Module1.asw(queriesNext->m_pData);
+                        NativeMethods.CutObjectName(queriesNext->m_pData);
 
                         queriesNext = queriesNext->m_pNextPosition;
                     }
@@ -132,7 +143,7 @@ namespace Interlayer.Options
                 {
                     do
                     {
-                        Module1.asw(queriesNext->m_pData);
+                        NativeMethods.CutObjectName(queriesNext->m_pData);
 
                         queriesNext = queriesNext->m_pNextPosition;
                     }
@@ -143,7 +154,7 @@ namespace Interlayer.Options
 
         public unsafe void CutNames(CFDObjectInfo* pObjectInfo)
         {
-            Module1.asw(pObjectInfo);
+            NativeMethods.CutObjectName(pObjectInfo);
         }
 
         /// <summary>

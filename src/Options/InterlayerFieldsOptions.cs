@@ -53,7 +53,7 @@ namespace Interlayer.Options
                         // Elements without an object are skipped rather than passed on as null.
                         if (fieldInfo != null)
                         {
-                            Module1.asw((CFDObjectInfo*)fieldInfo);
+                            NativeMethods.CutObjectName((CFDObjectInfo*)fieldInfo);
                         }
                     }
                     while (_fieldsiEnumerator.MoveNext());

@@ -225,7 +225,7 @@ namespace Interlayer.Options
             if (filter != null)
             {
                 Module1.ara(filter);
-                Module1.delete(filter);
+                NativeMethods.Delete(filter);
                 m_pFilterInfo = null;
             }
         }
@@ -257,9 +257,9 @@ namespace Interlayer.Options
 
                     FilterCondition filterCondition = Module1.ark(fItemInfo);
 
-                    ATL.at* pField = Module1.arj(fItemInfo);
+                    ATL.CString* pField = Module1.arj(fItemInfo);
 
-                    ListViewItem item = listConditions.Items.Insert(listConditions.Items.Count, new string(Module1.aoq((ATL.aw*)pField)));
+                    ListViewItem item = listConditions.Items.Insert(listConditions.Items.Count, new string(pField->GetString()));
 
                     // The row's tag keeps the list position so that RemoveCondition can later
                     // unlink that exact node.
@@ -311,7 +311,7 @@ namespace Interlayer.Options
 
                     CFDFilterItemInfo* data = position->m_pData;
 
-                    var field = new Item(new string(Module1.aoq((ATL.aw*)Module1.arj(data))), (void*)Module1.ari(data));
+                    var field = new Item(new string(Module1.arj(data)->GetString()), (void*)Module1.ari(data));
 
                     bool pValueIsNull = Module1.arh(Module1.arl(data)) != 0;
 
@@ -368,7 +368,7 @@ namespace Interlayer.Options
                     // Frees the item data first and then unlinks the node, so the list never holds
                     // a position whose data is gone.
                     Module1.aqz(item);
-                    Module1.delete(item);
+                    NativeMethods.Delete(item);
                 }
 
                 // The item list starts 4 bytes into the filter info, and the node is unlinked

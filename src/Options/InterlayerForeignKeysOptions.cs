@@ -28,7 +28,7 @@ namespace Interlayer.Options
         }
 
         /// <summary>
-        /// Resets and walks the whole enumerator, running asw on each key's object.
+        /// Resets and walks the whole enumerator, running CutObjectName on each key's object.
         /// </summary>
         public unsafe void CutForeignKeysNames()
         {
@@ -53,7 +53,7 @@ namespace Interlayer.Options
                         // Tree elements without a key object are skipped.
                         if (keyInfo != null)
                         {
-                            Module1.asw((CFDObjectInfo*)keyInfo);
+                            NativeMethods.CutObjectName((CFDObjectInfo*)keyInfo);
                         }
                     }
                     while (_foreignKeysiEnumerator.MoveNext());

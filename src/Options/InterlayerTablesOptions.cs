@@ -17,6 +17,16 @@ namespace Interlayer.Options
         protected IEnumerator _tablesEnumerator;
 
         /// <summary>
+        /// Also takes the element's object as the database structure whose tables are shown.
+        /// </summary>
+        public override unsafe bool Load(CILTreeElement pElement, InterlayerSettings settings)
+        {
+            base.Load(pElement, settings);
+            m_pDatabaseInfo = (CFDDatabaseInfo*)pElement.m_pObject;
+            return true;
+        }
+
+        /// <summary>
         /// Reads through the current table pointer without a null check, so a current table must be
         /// set first.
         /// </summary>
@@ -26,7 +36,7 @@ namespace Interlayer.Options
             {
                 unsafe
                 {
-                    return m_pCurrentTableInfo->indexesCount;
+                    return m_pCurrentTableInfo->IndexesCount;
                 }
             }
         }
@@ -40,7 +50,7 @@ namespace Interlayer.Options
             {
                 unsafe
                 {
-                    return m_pCurrentTableInfo->foreignKeysCount;
+                    return m_pCurrentTableInfo->ForeignKeysCount;
                 }
             }
         }
@@ -78,9 +88,9 @@ namespace Interlayer.Options
                     do
                     {
                         var oldpos = pos;
-                        pos = pos->forward;
+                        pos = pos->m_pNextPosition;
 
-                        NativeMethods.CutObjectName((CFDObjectInfo*)oldpos->currentElement);
+                        NativeMethods.CutObjectName((CFDObjectInfo*)oldpos->m_pData);
                     } while (pos != null);
                 }
             }

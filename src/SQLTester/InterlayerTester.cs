@@ -2,8 +2,6 @@ using System;
 using System.Data.Odbc;
 using Interlayer.Settings;
 using Interlayer.Options;
-using Interlayer.CustomControls;
-using Interlayer.Log;
 
 namespace Interlayer.SQLTester
 {

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 using Interlayer.Settings;
-using Interlayer.Log;
 using System.Drawing.Imaging;
 
 namespace Interlayer.Scheduler
@@ -103,7 +102,6 @@ namespace Interlayer.Scheduler
 
         /// <summary>
         /// Copies the given values into the native trigger, which must already be allocated.
-        /// cbTriggerSize is not written, so the size already in the structure is kept.
         /// </summary>
         public void SetWrapperTrigger(
             ushort cbTriggerSize, 
@@ -127,7 +125,7 @@ namespace Interlayer.Scheduler
             {
                 m_pWrapperTrigger->Reserved1 = Reserved1;
                 m_pWrapperTrigger->wBeginYear = wBeginYear;
-                m_pWrapperTrigger->wBeginMonth = wBeginMonth;
+                m_pWrapperTrigger->cbTriggerSize = cbTriggerSize;
                 m_pWrapperTrigger->wBeginMonth = wBeginMonth;
                 m_pWrapperTrigger->wBeginDay = wBeginDay;
                 m_pWrapperTrigger->wEndYear = wEndYear;

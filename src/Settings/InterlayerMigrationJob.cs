@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Runtime.CompilerServices;
-using Interlayer.Log;
 
 namespace Interlayer.Settings
 {
@@ -161,7 +160,7 @@ namespace Interlayer.Settings
             unsafe
             {
                 // Allocates 84 bytes for the session manager and keeps the instance returned by
-                // GetInstance. The block is freed only if an exception leaves bThrow set; on a
+                // ConstructSessionManager. The block is freed only if an exception leaves bThrow set; on a
                 // null allocation the manager stays null.
                 CA2MSessionManager* session = (CA2MSessionManager*)NativeMethods.New(84u);
                 bool bThrow = true;
@@ -169,7 +168,7 @@ namespace Interlayer.Settings
                 {
                     if (session != null)
                     {
-                        CA2MSessionManager* pInstance = session->GetInstance();
+                        CA2MSessionManager* pInstance = NativeMethods.ConstructSessionManager(session);
                         bThrow = false;
                         m_SessionManager = pInstance;
                     }
@@ -440,7 +439,7 @@ namespace Interlayer.Settings
             m_jobsList = null;
             m_jobsList = new List<InterlayerMigrationJob>();
 
-            // Same 84-byte allocation and GetInstance pattern as the job constructor; the block is
+            // Same 84-byte allocation and ConstructSessionManager pattern as the job constructor; the block is
             // freed only on an exception.
             CA2MSessionManager* session = (CA2MSessionManager*)NativeMethods.New(84u);
             bool bThrow = true;
@@ -449,7 +448,7 @@ namespace Interlayer.Settings
             {
                 if (session != null)
                 {
-                    CA2MSessionManager* pInstance = session->GetInstance();
+                    CA2MSessionManager* pInstance = NativeMethods.ConstructSessionManager(session);
                     m_SessionManager = pInstance;
                     bThrow = false;
                 }

@@ -1,0 +1,34 @@
+// The types of Module1's own list, plex, encryption, random, resource, session and scheduler
+// helpers. Nothing in the library calls those helpers; these let them compile.
+
+public struct au { public struct CNode { } }
+public struct ax { public struct CNode { } }
+public struct az { public struct CNode { } }
+public struct ba { public struct CNode { } }
+public struct cr { public struct CNode { } }
+public struct CRand { }
+public struct IXOR256 { }
+public struct CXOR256_1 { }
+public struct CResourceManager { }
+
+namespace Interlayer.Options
+{
+    /// <summary>
+    /// The filter editor's error: its message.
+    /// </summary>
+    public struct InterlayerFilterException
+    {
+        public ATL.CString m_strMessage;
+    }
+}
+
+internal partial class Module1
+{
+    unsafe internal static void adk(CSchedulerTask* pTask) => CSchedulerTask.Destroy(pTask);
+
+    unsafe internal static au* ahl(int pSessions) => throw new System.PlatformNotSupportedException("A 32-bit session list address can't be used here.");
+
+    unsafe internal static au* ahp(int pSessions) => throw new System.PlatformNotSupportedException("A 32-bit session list address can't be used here.");
+
+    internal static void aib(int pSessions) => throw new System.PlatformNotSupportedException("A 32-bit session list address can't be used here.");
+}
