@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Xunit;
+
+namespace Interlayer.Tests
+{
+    public unsafe class ValuesTests
+    {
+        [Fact]
+        public void ConvertsValuesToVariantsAndBack()
+        {
+            Assert.Equal("abc", ILVariant.GetValueAsString(ILVariant.GetValue("abc", DataTypes.fdText)));
+            Assert.Equal(42, ILVariant.GetValueAsInt(ILVariant.GetValue(42, DataTypes.fdNumeric)));
+            Assert.Equal(200, ILVariant.GetValueAsByte(ILVariant.GetValueAsByte((object)200)));
+            Assert.Equal(-3000, ILVariant.GetValueAsShort(ILVariant.GetValueAsShort((object)-3000)));
+            Assert.Equal(70000, ILVariant.GetValueAsLong(ILVariant.GetValueAsLong((object)70000L)));
+            Assert.Equal(1.5f, ILVariant.GetValueAsFloat(ILVariant.GetValueAsFloat((object)1.5f)));
+            Assert.Equal(2.25, ILVariant.GetValueAsDouble(ILVariant.GetValueAsDouble((object)"2.25")));
+            Assert.Equal("2.5", ILVariant.GetValueAsString(ILVariant.GetValueAsDouble((object)2.5)));
+            byte* bytes = ILVariant.GetValueAsBin(Native.Value(new byte[] { 7, 9 }));
+            Assert.Equal(9, bytes[1]);
+        }
+
+        [Fact]
+        public void ConversionsFallBackOrFailAsWritten()
+        {
+            CFDVariant* text = ILVariant.GetValueAsInt((object)"not a number");
+            Assert.Equal(DataTypes.fdText, text->m_nType);
+            Assert.Equal("not a number", ILVariant.GetValueAsString(text));
+            Assert.Throws<OverflowException>(() => { ILVariant.GetValueAsByte((object)300); });
+            Assert.True(ILVariant.GetValue(1, DataTypes.fdBoolean) == null);
+            Assert.True(ILVariant.GetValue(null, DataTypes.fdText) == null);
+            Assert.Equal(1, Module1.arh(Native.Value(null)));
+        }
+
+        [Fact]
+        public void CacheKeepsItsRules()
+        {
+            DataCacheItem item = new DataCacheItem();
+            Assert.False(item.SetValue(0, "x"));
+            item.AddValue(0, "x");
+            Assert.Throws<ILException>(() => item.AddValue(0, "y"));
+            Assert.True(item.SetValue(0, "z"));
+            Assert.Equal("z", item.GetValue(0));
+
+            DataCacheList row = new DataCacheList(3);
+            Assert.Equal(3, row.GetItemCount());
+            Assert.Null(row.GetCache(2).GetValue(2));
+            Assert.Throws<ILException>(() => row.GetCache(3));
+
+            Page page = new Page(0, 0, 99);
+            page.AddCacheRow(row);
+            Assert.Null(page.GetCacheRow(1));
+            Assert.True(page.IsRowInPage(99));
+            Assert.False(page.IsRowInPage(100));
+        }
+
+        private static List<Page> Pages(ILRecordset recordset)
+        {
+            return (List<Page>)typeof(ILRecordset).GetField("_dataPages", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(recordset);
+        }
+
+        [Fact]
+        public void LoadsTheFirstPageForTheViewer()
+        {
+            ILRecordset recordset = new ILRecordset(Native.Numbers(150), DBTypes.dbtMyODBC, null, 0, null);
+
+            recordset.WriteExampleInThread();
+
+            Assert.Equal(1, recordset.GetCurrentPageIndex);
+            Assert.Equal("name", recordset.GetFieldsInfo()[1].FieldName);
+            Assert.Equal(IlDataTypes.fdTypeNumeric, recordset.GetDataTypeByCollumnNum(0));
+            Page page = Assert.Single(Pages(recordset));
+            Assert.Equal(100, page.GetRowCount());
+            Assert.Equal(99.0, page.GetCacheRow(99).GetCache(0).GetValue(0));
+            Assert.Equal("row 5", page.GetCacheRow(5).GetCache(1).GetValue(1));
+        }
+
+        [Fact]
+        public void ColumnsFollowTheFieldTypes()
+        {
+            CFDRecordset* native = Native.Recordset("t", new[] { "flag", "photo", "born", "note" },
+                new[] { DataTypes.fdBoolean, DataTypes.fdBinary, DataTypes.fdDateTime, DataTypes.fdText });
+            ILRecordset recordset = new ILRecordset(native, DBTypes.dbtMyODBC, null, 0, null);
+
+            recordset.WriteExample();
+
+            List<TableColumn> columns = recordset.GetTableCollumns();
+            Assert.Equal(new List<ColumnType> { ColumnType.CHECKBOX, ColumnType.IMAGE, ColumnType.DATE, ColumnType.TEXTBOX },
+                columns.ConvertAll(column => column.GetType()));
+            Assert.Equal(0, Assert.Single(Pages(recordset)).GetRowCount());
+        }
+
+        [Fact]
+        public void KillReleasesTheRecordset()
+        {
+            ILRecordset recordset = new ILRecordset(Native.Numbers(3), DBTypes.dbtMyODBC, null, 0, null);
+            recordset.WriteExample();
+
+            recordset.Kill();
+
+            Assert.True(recordset.GetFdRecordset() == null);
+            Assert.Empty(recordset.GetTableCollumns());
+            Assert.Empty(Pages(recordset));
+        }
+
+        [Fact]
+        public void OnlyMSSQLAndSybaseGetANextRecordset()
+        {
+            Assert.True(new ILRecordset(null, DBTypes.MSSQL, null, 0, null).MustGetNextRecordset());
+            Assert.True(new ILRecordset(null, DBTypes.Sybase, null, 0, null).MustGetNextRecordset());
+            Assert.False(new ILRecordset(null, DBTypes.dbtMyODBC, null, 0, null).MustGetNextRecordset());
+        }
+    }
+}
