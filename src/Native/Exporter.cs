@@ -13,12 +13,6 @@ using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
 
 /// <summary>
-/// The callbacks the exporter reports to: a text for the log, the time left, and the end.
-/// </summary>
-[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-public unsafe delegate void FDExporterCallback(ATL.CString* strText);
-
-/// <summary>
 /// The native exporter: writes a recordset to a temporary file in the chosen format on a worker
 /// thread, then copies it to the output file.
 /// </summary>
@@ -100,13 +94,16 @@ public unsafe struct FDExporter
         }
     }
 
+    /// <summary>
+    /// Calls one of the callbacks (a text for the log, the time left, or the end) with a text.
+    /// </summary>
     internal void Report(IntPtr callback, string text)
     {
         ATL.CString str = default(ATL.CString);
         str.SetString(text);
         try
         {
-            Marshal.GetDelegateForFunctionPointer<FDExporterCallback>(callback)(&str);
+            ((delegate* unmanaged[Cdecl]<ATL.CString*, void>)callback)(&str);
         }
         finally
         {
@@ -315,7 +312,8 @@ internal unsafe class ExportWorker
 
     private void WriteXml(StringBuilder text, List<int> rows)
     {
-        using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { Indent = true }))
+        text.Append("<?xml version=\"1.0\" encoding=\"utf-8\"?>\n");
+        using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { Indent = true, OmitXmlDeclaration = true }))
         {
             writer.WriteStartElement(XmlConvert.EncodeLocalName(Recordset->m_strTableName.ToString()));
             foreach (int row in rows)
