@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Threading;
 using Xunit;
 
 namespace Interlayer.Tests
@@ -103,6 +104,27 @@ namespace Interlayer.Tests
             Assert.True(recordset.GetFdRecordset() == null);
             Assert.Empty(recordset.GetTableCollumns());
             Assert.Empty(Pages(recordset));
+        }
+
+        [Fact]
+        public void StopLoadDataAbortsTheLoaderWhileItLoads()
+        {
+            CFDRecordset* native = Native.Numbers(200000);
+            ILRecordset recordset = new ILRecordset(native, DBTypes.dbtMyODBC, null, 0, null);
+            DataThread loader = new DataThread(native, 0, 0, 199999);
+            Thread thread = new Thread(loader.LoadData);
+            typeof(ILRecordset).GetField("_loadDataThread", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(recordset, thread);
+            thread.Start();
+            while (Volatile.Read(ref loader._ReadRowCount) == 0)
+            {
+                Thread.Yield();
+            }
+
+            recordset.StopLoadData();
+
+            Assert.True(thread.Join(10000));
+            Assert.True(loader._loadDataEvent.WaitOne(0));
+            Assert.InRange(loader._ReadRowCount, 1, 199999);
         }
 
         [Fact]
