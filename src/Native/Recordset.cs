@@ -65,7 +65,6 @@ public unsafe struct CFDRecordset
 /// </summary>
 public struct CFDDatabaseConnection
 {
-    public int m_bOpened;
 }
 
 /// <summary>
@@ -73,7 +72,6 @@ public struct CFDDatabaseConnection
 /// </summary>
 public struct CFDTableSet
 {
-    public int m_nCount;
 }
 
 /// <summary>
@@ -81,5 +79,4 @@ public struct CFDTableSet
 /// </summary>
 public struct CFDTable
 {
-    public int m_bOpened;
 }

@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 [StructLayout(LayoutKind.Sequential, Size = 84)]
 public struct CA2MSessionManager
 {
-    public int m_nSessionCount;
 }
 
 /// <summary>

@@ -186,7 +186,6 @@ public struct CFDQueryInfo
 /// </summary>
 public struct CFDFieldTypeMapping
 {
-    public int m_nCount;
 }
 
 /// <summary>
