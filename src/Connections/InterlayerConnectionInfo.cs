@@ -901,23 +901,15 @@ namespace Interlayer.Connections
         }
 
         /// <summary>
-        /// The native cleanup runs only on the finalizer path; an explicit Dispose(true) releases
-        /// nothing native here.
+        /// Releases the native connection info and the session manager, on both paths.
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (!disposing)
-            {
-                axt();
-            }
+            axt();
         }
 
 
-        /// <summary>
-        /// Suppressing finalization after Dispose means the finalizer's Dispose(false) path never
-        /// runs for an object disposed this way.
-        /// </summary>
         public void Dispose()
         {
             Dispose(true);

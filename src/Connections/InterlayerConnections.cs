@@ -189,12 +189,7 @@ namespace Interlayer.Connections
         [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose(bool disposing)
         {
-            // Only the disposing == false path detaches the session manager; the public Dispose()
-            // passes true.
-            if (!disposing)
-            {
-                Interlayer_DetachSessionManager();
-            }
+            Interlayer_DetachSessionManager();
         }
 
         /// <summary>
@@ -202,8 +197,6 @@ namespace Interlayer.Connections
         /// </summary>
         public void Dispose()
         {
-            // SuppressFinalize stops the finalizer from running Dispose(false) after explicit
-            // disposal.
             this.Dispose(true);
             System.GC.SuppressFinalize(this);
         }

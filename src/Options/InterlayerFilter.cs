@@ -400,8 +400,8 @@ namespace Interlayer.Options
         }
 
         /// <summary>
-        /// The preview is disposed even if the base throws; the filter info is released only on the
-        /// false path.
+        /// The preview is disposed even if the base throws; the filter info is released on both
+        /// paths.
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
         protected override void Dispose(bool e)
@@ -410,6 +410,7 @@ namespace Interlayer.Options
             {
                 try
                 {
+                    ReleaseFilterInfo();
                     base.Dispose(true);
                 }
                 finally

@@ -29,16 +29,12 @@ namespace Interlayer.Options
         }
 
         /// <summary>
-        /// Cleanup runs only when e is false, so an explicit Dispose() call, which passes true,
-        /// does not reach it.
+        /// Cleanup runs on both paths.
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose(bool e)
         {
-            if (!e)
-            {
-                Cleanup();
-            }
+            Cleanup();
         }
 
         public void Dispose()

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading;
 using Interlayer.Connections;
+using Interlayer.Options;
 using Xunit;
 
 namespace Interlayer.Tests
@@ -11,15 +12,6 @@ namespace Interlayer.Tests
         private static InterlayerConnectionInfo Create(DBTypes dbType)
         {
             return new InterlayerConnections(IntPtr.Zero).CreateInterlayerConnectionInfo("s", dbType);
-        }
-
-        /// <summary>
-        /// Exposes the finalizer's release path.
-        /// </summary>
-        private class ReleasedConnectionInfo : InterlayerConnectionInfo
-        {
-            public ReleasedConnectionInfo() : base(IntPtr.Zero) { }
-            public void Finalizing() => Dispose(false);
         }
 
         private class DetachedConnections : InterlayerConnections
@@ -231,20 +223,24 @@ namespace Interlayer.Tests
         }
 
         [Fact]
-        public void ReleaseFreesTheNativeInfoAndSessionManager()
+        public void DisposeReleasesTheNativeParts()
         {
-            ReleasedConnectionInfo info = new ReleasedConnectionInfo();
-            info.LoadConnectionInfo();
+            InterlayerConnectionInfo info = Create(DBTypes.DATABASE_SQLITE);
             Assert.True(info.PDBConnectionInfo != null);
+            DetachedConnections connections = new DetachedConnections();
+            InterlayerFilter filter = new InterlayerFilter { m_pFilterInfo = (CFDFilterInfo*)NativeMethods.New((uint)sizeof(CFDFilterInfo)) };
+            InterlayerFilterPreview preview = new InterlayerFilterPreview { m_pRecordset = Native.Numbers(1) };
 
-            info.Finalizing();
+            info.Dispose();
+            info.Dispose();
+            connections.Dispose();
+            filter.Dispose();
+            preview.Dispose();
 
             Assert.True(info.PDBConnectionInfo == null);
-
-            DetachedConnections connections = new DetachedConnections();
-            Assert.True(connections.SessionManager != null);
-            connections.Interlayer_DetachSessionManager();
             Assert.True(connections.SessionManager == null);
+            Assert.True(filter.m_pFilterInfo == null);
+            Assert.True(preview.m_pRecordset == null);
         }
 
         [Fact]
