@@ -26,9 +26,9 @@ namespace Interlayer
     #region Static Methods
 
     /// <summary>
-    /// Maps a CLR value to a native variant by the requested field type. Only fdText and fdNumeric
-    /// are handled; any other type, and a null value, yield a null pointer, so callers must check
-    /// the result.
+    /// Maps a CLR value to a native variant by the requested field type. Only fdText, fdNumeric,
+    /// fdDateTime and fdBinary are handled; any other type, and a null value, yield a null pointer,
+    /// so callers must check the result.
     /// </summary>
     public unsafe static CFDVariant* GetValue(object val, DataTypes dtType)
     {
@@ -42,10 +42,14 @@ namespace Interlayer
             result = ILVariant.GetValueAsString(val);
             break;
           case DataTypes.fdNumeric:
-            // Numeric values always go through the Int32 path, so a fractional or out-of-range
-            // number raises the exceptions of Convert.ToInt32 here rather than keeping its
-            // precision.
-            result = ILVariant.GetValueAsInt(val);
+            // Numeric values go through the double path, so a fraction keeps its precision.
+            result = ILVariant.GetValueAsDouble(val);
+            break;
+          case DataTypes.fdDateTime:
+            result = ILVariant.GetValueAsDateTime(val);
+            break;
+          case DataTypes.fdBinary:
+            result = ILVariant.GetValueAsBin(val);
             break;
           default:
             break;
@@ -68,13 +72,36 @@ namespace Interlayer
     }
 
     /// <summary>
-    /// Conversion of the given CLR object, 'val', to a binary variant; always returns null.
+    /// Conversion of the given CLR object, 'val', a byte array, to a binary variant.
     /// </summary>
     /// <param name="val">The CLR object to convert to some OLE Automation variant.</param>
-    /// <returns>Always null.</returns>
+    /// <returns>A variant containing the bytes.</returns>
     public unsafe static CFDVariant* GetValueAsBin(object val)
     {
-      return null;
+      CFDVariant* value = (CFDVariant*)NativeMethods.New(32);
+      bool constructed = false;
+
+      try
+      {
+        if (value != null)
+        {
+          CFDVariant* result = CFDVariant.ConstructBytes(value, (byte[])val);
+          constructed = true;
+          return result;
+        }
+        else
+        {
+          constructed = true;
+          return null;
+        }
+      }
+      finally
+      {
+        if (!constructed)
+        {
+          NativeMethods.Delete(value);
+        }
+      }
     }
 
     /// <summary>
@@ -415,19 +442,49 @@ namespace Interlayer
     }
 
     /// <summary>
-    /// Conversion of the given CLR object, 'val', to a date variant; always returns null.
+    /// Conversion of the given CLR object, 'val', to a date variant holding an OLE date; null for
+    /// null.
     /// </summary>
     /// <param name="val">The CLR object to convert to some OLE Automation variant.</param>
-    /// <returns>Always null.</returns>
+    /// <returns>A variant containing the converted value.</returns>
     public static unsafe CFDVariant* GetValueAsDateTime(object val)
     {
-      // Null and non-null input both return null; no date variant is ever produced.
       if (val == null)
       {
         return null;
       }
 
-      return null;
+      try
+      {
+        CFDVariant* value = (CFDVariant*)NativeMethods.New(32);
+        bool constructed = false;
+
+        try
+        {
+          if (value != null)
+          {
+            CFDVariant* result = Module1.arc(value, Convert.ToDateTime(val).ToOADate(), DataTypes.fdDateTime);
+            constructed = true;
+            return result;
+          }
+          else
+          {
+            constructed = true;
+            return null;
+          }
+        }
+        finally
+        {
+          if (!constructed)
+          {
+            NativeMethods.Delete(value);
+          }
+        }
+      }
+      catch (FormatException)
+      {
+        return GetValueAsString(val);
+      }
     }
 
     #endregion

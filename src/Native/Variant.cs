@@ -96,6 +96,9 @@ public unsafe struct CFDVariant
 
 internal partial class Module1
 {
+    [ThreadStatic]
+    private static IntPtr binaryText;
+
     unsafe internal static CFDVariant* bbq(CFDVariant* pValue, byte value, DataTypes type) => CFDVariant.Construct(pValue, value, type);
 
     unsafe internal static CFDVariant* bbq(CFDVariant* pValue, int value, DataTypes type) => CFDVariant.Construct(pValue, value, type);
@@ -110,7 +113,10 @@ internal partial class Module1
 
     unsafe internal static byte axf(CFDVariant* pValue) => (byte)CFDVariant.GetNumber(pValue);
 
-    unsafe internal static short axk(CFDVariant* pValue) => (short)CFDVariant.GetNumber(pValue);
+    /// <summary>
+    /// The value unshortened, for the caller's Convert.ToInt16 to check its range.
+    /// </summary>
+    unsafe internal static double axk(CFDVariant* pValue) => CFDVariant.GetNumber(pValue);
 
     unsafe internal static int axj(CFDVariant* pValue) => (int)CFDVariant.GetNumber(pValue);
 
@@ -129,13 +135,17 @@ internal partial class Module1
 
     /// <summary>
     /// The value's text: a text variant's own characters, else the value written in the invariant
-    /// culture, kept in the variant until it is released. A null value reads as empty text.
+    /// culture, kept in the variant until it is released. A null value reads as empty text. A
+    /// binary value's text is its bytes in hexadecimal, kept in this thread's buffer until the
+    /// next binary value is read, since the variant's data holds the bytes.
     /// </summary>
     unsafe internal static char* aoi(CFDVariant* pValue)
     {
-        if (pValue->m_nType == DataTypes.fdBinary)
+        if (pValue->m_nType == DataTypes.fdBinary && !pValue->m_bNull)
         {
-            throw new NotSupportedException("A binary value has no text.");
+            Marshal.FreeHGlobal(binaryText);
+            binaryText = Marshal.StringToHGlobalUni(BitConverter.ToString((byte[])CFDVariant.ToObject(pValue)).Replace("-", ""));
+            return (char*)binaryText;
         }
         if (pValue->m_pData == null)
         {

@@ -132,6 +132,19 @@ namespace Interlayer.Tests
             Assert.Equal("", filter.GetPreviewValue(0, 2));
         }
 
+        [Fact]
+        public void BinaryValuesReadAsHexadecimal()
+        {
+            Add("checksum", FilterCondition.fdEqualTo, FilterConditionAdd.fdAnd, new byte[] { 0xCA, 0xFE });
+            filter.m_Preview.m_pRecordset = Native.Recordset("files", new[] { "body" }, new[] { DataTypes.fdBinary },
+                new object[] { new byte[] { 0x25, 0x50, 0x44, 0x46 } }, new object[] { null });
+            filter.m_Preview.m_pRecordset->GetValue(1, 0)->m_nType = DataTypes.fdBinary;
+
+            Assert.Equal("CAFE", filter.GetFilterList()[3].Value);
+            Assert.Equal("25504446", filter.GetPreviewValue(0, 0));
+            Assert.Equal("", filter.GetPreviewValue(1, 0));
+        }
+
         private class ReleasedFilter : InterlayerFilter
         {
             public void Finalizing() => Dispose(false);

@@ -13,6 +13,7 @@ namespace Interlayer.Tests
         {
             Assert.Equal("abc", ILVariant.GetValueAsString(ILVariant.GetValue("abc", DataTypes.fdText)));
             Assert.Equal(42, ILVariant.GetValueAsInt(ILVariant.GetValue(42, DataTypes.fdNumeric)));
+            Assert.Equal("42", ILVariant.GetValueAsString(ILVariant.GetValue(42, DataTypes.fdNumeric)));
             Assert.Equal(200, ILVariant.GetValueAsByte(ILVariant.GetValueAsByte((object)200)));
             Assert.Equal(-3000, ILVariant.GetValueAsShort(ILVariant.GetValueAsShort((object)-3000)));
             Assert.Equal(70000, ILVariant.GetValueAsLong(ILVariant.GetValueAsLong((object)70000L)));
@@ -21,6 +22,20 @@ namespace Interlayer.Tests
             Assert.Equal("2.5", ILVariant.GetValueAsString(ILVariant.GetValueAsDouble((object)2.5)));
             byte* bytes = ILVariant.GetValueAsBin(Native.Value(new byte[] { 7, 9 }));
             Assert.Equal(9, bytes[1]);
+        }
+
+        [Fact]
+        public void NumbersKeepFractionsAndDatesAndBytesRoundTrip()
+        {
+            Assert.Equal(19.99, ILVariant.GetValueAsDouble(ILVariant.GetValue(19.99, DataTypes.fdNumeric)));
+            CFDVariant* parsed = ILVariant.GetValue("12.5", DataTypes.fdNumeric);
+            Assert.Equal(DataTypes.fdNumeric, parsed->m_nType);
+            Assert.Equal(12.5, ILVariant.GetValueAsDouble(parsed));
+            Assert.Equal(3e9, ILVariant.GetValueAsDouble(ILVariant.GetValue(3e9, DataTypes.fdNumeric)));
+            DateTime date = new DateTime(2024, 1, 31, 23, 59, 0);
+            Assert.Equal(date, CFDVariant.ToObject(ILVariant.GetValue(date, DataTypes.fdDateTime)));
+            Assert.Equal(new byte[] { 0xCA, 0xFE }, CFDVariant.ToObject(ILVariant.GetValue(new byte[] { 0xCA, 0xFE }, DataTypes.fdBinary)));
+            Assert.Throws<OverflowException>(() => { ILVariant.GetValueAsShort(Native.Value(40000)); });
         }
 
         [Fact]
