@@ -94,6 +94,43 @@ namespace Interlayer.Tests
         }
 
         [Fact]
+        public void ReadsAnyRowThroughThePageCache()
+        {
+            ILRecordset recordset = new ILRecordset(Native.Numbers(350), DBTypes.dbtMyODBC, null, 0, null);
+            recordset.WriteExample();
+            Page first = Pages(recordset)[0];
+
+            Assert.Same(first.GetCacheRow(42), recordset.GetCacheRow(42));
+            Assert.Single(Pages(recordset));
+            DataCacheList row = recordset.GetCacheRow(250);
+            Assert.Equal(3, recordset.GetCurrentPageIndex);
+            Assert.Equal(250.0, row.GetCache(0).GetValue(0));
+            Assert.Equal("row 250", row.GetCache(1).GetValue(1));
+            Assert.Equal(new List<int> { 0, 200 }, Pages(recordset).ConvertAll(page => page.GetLowIndex()));
+            recordset.GetCacheRow(150);
+            Assert.Equal("row 349", recordset.GetCacheRow(349).GetCache(1).GetValue(1));
+            Assert.Equal(new List<int> { 200, 100, 300 }, Pages(recordset).ConvertAll(page => page.GetLowIndex()));
+            Assert.Equal(50, Pages(recordset)[2].GetRowCount());
+            recordset.GetCacheRow(42);
+            Assert.Equal(new List<int> { 200, 100, 0 }, Pages(recordset).ConvertAll(page => page.GetLowIndex()));
+            Assert.Null(recordset.GetCacheRow(350));
+            Assert.Null(recordset.GetCacheRow(-1));
+        }
+
+        [Fact]
+        public void WriteExampleStartsAfresh()
+        {
+            ILRecordset recordset = new ILRecordset(Native.Numbers(150), DBTypes.dbtMyODBC, null, 0, null);
+
+            recordset.WriteExample();
+            recordset.WriteExample();
+
+            Assert.Equal(2, recordset.GetFieldsInfo().Count);
+            Assert.Equal(2, recordset.GetTableCollumns().Count);
+            Assert.Single(Pages(recordset));
+        }
+
+        [Fact]
         public void ColumnsFollowTheFieldTypes()
         {
             CFDRecordset* native = Native.Recordset("t", new[] { "flag", "photo", "born", "note" },
