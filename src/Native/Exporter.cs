@@ -10,6 +10,7 @@ using System.Threading;
 using System.Xml;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
+using NPOI.SS.Util;
 using NPOI.XSSF.UserModel;
 
 /// <summary>
@@ -134,6 +135,7 @@ internal unsafe class ExportWorker
         string tmpFile = Path.GetTempFileName();
         m_pExporter->m_strTmpFile.SetString(tmpFile);
         Finished = false;
+        m_bAbort = false;
         m_thread = new Thread(() => Run(tmpFile));
         m_thread.IsBackground = true;
         m_thread.Start();
@@ -315,7 +317,8 @@ internal unsafe class ExportWorker
         text.Append("<?xml version=\"1.0\" encoding=\"utf-8\"?>\n");
         using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { Indent = true, OmitXmlDeclaration = true }))
         {
-            writer.WriteStartElement(XmlConvert.EncodeLocalName(Recordset->m_strTableName.ToString()));
+            string tableName = Recordset->m_strTableName.ToString();
+            writer.WriteStartElement(tableName.Length == 0 ? "Table" : XmlConvert.EncodeLocalName(tableName));
             foreach (int row in rows)
             {
                 writer.WriteStartElement("Row");
@@ -396,7 +399,7 @@ internal unsafe class ExportWorker
 
     /// <summary>
     /// An INSERT per row, for the destination database to run: identifiers and literals quoted
-    /// for its engine.
+    /// for its engine, dates in the SQL form whatever the date order.
     /// </summary>
     private void WriteSql(StringBuilder text, List<int> rows)
     {
@@ -424,11 +427,15 @@ internal unsafe class ExportWorker
                 }
                 else if (value is bool flag)
                 {
-                    text.Append(flag ? "1" : "0");
+                    text.Append(dbType == DBTypes.dbtPostgre ? (flag ? "TRUE" : "FALSE") : (flag ? "1" : "0"));
                 }
                 else if (value is byte[])
                 {
-                    text.Append(dbType == DBTypes.dbtMSSQL || dbType == DBTypes.dbtAzure ? "0x" + Text(value) : "X'" + Text(value) + "'");
+                    text.Append(dbType == DBTypes.dbtMSSQL || dbType == DBTypes.dbtAzure ? "0x" + Text(value) : (dbType == DBTypes.dbtPostgre ? "'\\x" : "X'") + Text(value) + "'");
+                }
+                else if (value is DateTime date)
+                {
+                    text.Append('\'').Append(date.ToString(date.TimeOfDay == TimeSpan.Zero ? "yyyy-MM-dd" : "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)).Append('\'');
                 }
                 else
                 {
@@ -443,7 +450,9 @@ internal unsafe class ExportWorker
     private void WriteWorkbook(string file, List<int> rows)
     {
         IWorkbook workbook = Settings->FileFormat == ExporterFileFormats.Xls ? (IWorkbook)new HSSFWorkbook() : new XSSFWorkbook();
-        ISheet sheet = workbook.CreateSheet(Recordset->m_strTableName.ToString());
+        ISheet sheet = workbook.CreateSheet(WorkbookUtil.CreateSafeSheetName(Recordset->m_strTableName.ToString()));
+        ICellStyle dateStyle = workbook.CreateCellStyle();
+        dateStyle.DataFormat = workbook.CreateDataFormat().GetFormat("yyyy-mm-dd hh:mm:ss");
         int sheetRow = 0;
         if (Settings->IncludeFieldsTitle)
         {
@@ -467,6 +476,11 @@ internal unsafe class ExportWorker
                 else if (value is bool flag)
                 {
                     cell.SetCellValue(flag);
+                }
+                else if (value is DateTime date)
+                {
+                    cell.SetCellValue(date);
+                    cell.CellStyle = dateStyle;
                 }
                 else if (value != null)
                 {

@@ -40,13 +40,21 @@ namespace Interlayer.Tests
             return finished;
         }
 
-        private static string Export(ILExporterFileFormats format, Action<ILExporterSettings> configure = null)
+        private static ILRecordset Harvest(string table)
+        {
+            CFDRecordset* native = Native.Recordset(table, new[] { "crop", "tons", "organic", "weighed", "tag", "note" },
+                new[] { DataTypes.fdText, DataTypes.fdNumeric, DataTypes.fdBoolean, DataTypes.fdDateTime, DataTypes.fdBinary, DataTypes.fdText },
+                new object[] { "rye", 12.75, true, new DateTime(2023, 9, 14, 6, 7, 8), new byte[] { 0xCA, 0xFE }, null });
+            return new ILRecordset(native, DBTypes.dbtMyODBC, null, 0, null);
+        }
+
+        private static string Export(ILExporterFileFormats format, Action<ILExporterSettings> configure = null, ILRecordset recordset = null)
         {
             ILExporterSettings settings = new ILExporterSettings();
             settings.SetFileFormat(format);
             configure?.Invoke(settings);
             string outFile = OutFile("." + format);
-            ILExporter exporter = new ILExporter(People(), settings, outFile);
+            ILExporter exporter = new ILExporter(recordset ?? People(), settings, outFile);
             Run(exporter);
             Assert.True(exporter.CopyTmpFileToOut());
             return outFile;
@@ -142,6 +150,7 @@ namespace Interlayer.Tests
             Assert.Equal("people", elements.Root.Name.LocalName);
             Assert.Equal("Bob \"B\" <b>", (string)((System.Xml.Linq.XElement)elements.Root.FirstNode.NextNode).Element("name"));
             Assert.Equal("Ann", (string)((System.Xml.Linq.XElement)attributes.Root.FirstNode).Attribute("name"));
+            Assert.Equal("Table", System.Xml.Linq.XDocument.Load(Export(ILExporterFileFormats.Xml, null, Harvest(""))).Root.Name.LocalName);
         }
 
         [Fact]
@@ -160,9 +169,23 @@ namespace Interlayer.Tests
             string mssql = File.ReadAllText(Export(ILExporterFileFormats.Sql, settings => settings.SetDbType(ProductDatabase.mssql)));
             string postgre = File.ReadAllText(Export(ILExporterFileFormats.Sql, settings => settings.SetDbType(ProductDatabase.postgre)));
 
-            Assert.StartsWith("INSERT INTO [people] ([id], [name], [born]) VALUES (1, 'Ann', '12/31/1990');\r\n", mssql);
-            Assert.Contains("VALUES (3, 'Cy, ''C''', '02/03/2001 04:05:06');", mssql);
+            Assert.StartsWith("INSERT INTO [people] ([id], [name], [born]) VALUES (1, 'Ann', '1990-12-31');\r\n", mssql);
+            Assert.Contains("VALUES (3, 'Cy, ''C''', '2001-02-03 04:05:06');", mssql);
             Assert.Contains("INSERT INTO \"people\" (\"id\", \"name\", \"born\") VALUES (2.5, 'Bob \"B\" <b>', NULL);", postgre);
+        }
+
+        [Fact]
+        public void SqlLiteralsLoadIntoEachEngine()
+        {
+            string mysql = File.ReadAllText(Export(ILExporterFileFormats.Sql, settings =>
+            {
+                settings.SetDbType(ProductDatabase.mysql);
+                settings.SetDateOrder(ILDateOrders.Dmy);
+            }, Harvest("harvest")));
+            string postgre = File.ReadAllText(Export(ILExporterFileFormats.Sql, settings => settings.SetDbType(ProductDatabase.postgre), Harvest("harvest")));
+
+            Assert.EndsWith("VALUES ('rye', 12.75, 1, '2023-09-14 06:07:08', X'CAFE', NULL);\r\n", mysql);
+            Assert.EndsWith("VALUES ('rye', 12.75, TRUE, '2023-09-14 06:07:08', '\\xCAFE', NULL);\r\n", postgre);
         }
 
         [Theory]
@@ -181,6 +204,14 @@ namespace Interlayer.Tests
             Assert.Equal("name", sheet.GetRow(0).GetCell(1).StringCellValue);
             Assert.Equal(2.5, sheet.GetRow(2).GetCell(0).NumericCellValue);
             Assert.Equal("Cy, 'C'", sheet.GetRow(3).GetCell(1).StringCellValue);
+            Assert.Equal(CellType.Numeric, sheet.GetRow(3).GetCell(2).CellType);
+            Assert.Equal(new DateTime(2001, 2, 3, 4, 5, 6), sheet.GetRow(3).GetCell(2).DateCellValue);
+
+            using (FileStream stream = File.OpenRead(Export(format, null, Harvest("2023/24 harvest"))))
+            {
+                workbook = format == ILExporterFileFormats.Xls ? (IWorkbook)new HSSFWorkbook(stream) : new XSSFWorkbook(stream);
+            }
+            Assert.Equal("2023 24 harvest", workbook.GetSheetAt(0).SheetName);
         }
 
         [Fact]
@@ -222,6 +253,20 @@ namespace Interlayer.Tests
             Assert.True(done.WaitOne(10000));
             Assert.Equal("Export aborted", finished);
             Assert.False(aborted.CopyTmpFileToOut());
+        }
+
+        [Fact]
+        public void StartAfterAbortExportsAllRows()
+        {
+            ILExporter exporter = new ILExporter(People(), new ILExporterSettings(), OutFile(".csv"));
+            ManualResetEvent aborted = new ManualResetEvent(false);
+            exporter.ExportingFinished += (sender, args) => aborted.Set();
+            exporter.Pause();
+            exporter.Start();
+            exporter.Abort();
+            Assert.True(aborted.WaitOne(10000));
+
+            Assert.Equal("Export finished: 3 records", Run(exporter));
         }
 
         [Fact]
