@@ -299,9 +299,14 @@ namespace Interlayer.Connections
         }
         #endregion
         #region Constructors
+        /// <summary>
+        /// The plain class: its native connection info is loaded here, as each engine's class loads
+        /// its own.
+        /// </summary>
         public InterlayerConnectionInfo()
             : this(new IntPtr(0))
         {
+            LoadConnectionInfo();
         }
 
         /// <summary>
@@ -889,7 +894,9 @@ namespace Interlayer.Connections
 
         public virtual InterlayerConnectionInfo Clone()
         {
-            return new InterlayerConnectionInfo(this);
+            InterlayerConnectionInfo clone = new InterlayerConnectionInfo(this);
+            clone.LoadConnectionInfo();
+            return clone;
         }
         
         #endregion

@@ -87,6 +87,8 @@ namespace Interlayer.Connections
                 // objects are shared with the source by reference, not copied.
                 this._interlayerSSH = ((MySQLInterlayerConnectionInfo)source)._interlayerSSH;
                 this._interlayerSSL = ((MySQLInterlayerConnectionInfo)source)._interlayerSSL;
+                this._bUseSSH = ((MySQLInterlayerConnectionInfo)source)._bUseSSH;
+                this._bUseSSL = ((MySQLInterlayerConnectionInfo)source)._bUseSSL;
 
                 // Loading runs after the SSH and SSL references are taken, so they are already set
                 // when it runs.

@@ -94,6 +94,9 @@ namespace Interlayer.Connections
                 // objects are shared with the source by reference, not copied.
                 this._interlayerSSH = ((PostgreSQLInterlayerConnectionInfo)source)._interlayerSSH;
                 this._interlayerSSL = ((PostgreSQLInterlayerConnectionInfo)source)._interlayerSSL;
+                this._bUseSSH = ((PostgreSQLInterlayerConnectionInfo)source)._bUseSSH;
+                this._bUseSSL = ((PostgreSQLInterlayerConnectionInfo)source)._bUseSSL;
+                this._isHeroku = ((PostgreSQLInterlayerConnectionInfo)source)._isHeroku;
 
                 // Loading runs after the SSH and SSL references are taken, so they are already set
                 // when it runs.

@@ -123,7 +123,10 @@ public unsafe struct CFDDatabaseInfo
     public CFDObjectInfo m_Object;
     public ay m_Tables;
     public ay m_Queries;
-    public __POSITION* m_TablesListConDst_pos;
+    /// <summary>
+    /// The head of the tables list, under the name the tables page reads.
+    /// </summary>
+    public __POSITION* m_TablesListConDst_pos => m_Tables.m_pNextPosition;
     public int m_bUseHistoryTable;
     public int m_bBidirectional;
     public int m_bUseTriggersOnlyMaster;
@@ -210,13 +213,20 @@ internal static unsafe partial class NativeMethods
         int limit;
         switch (pObjectInfo->m_nDBType)
         {
-            case DBTypes.dbtMyODBC: limit = 64; break;
-            case DBTypes.dbtPostgre: limit = 63; break;
-            case DBTypes.dbtOracle: limit = 30; break;
+            case DBTypes.dbtMyODBC:
+            case DBTypes.dbtMySQLDump:
+            case DBTypes.dbtAccess: limit = 64; break;
+            case DBTypes.dbtPostgre:
+            case DBTypes.dbtPostgreSQLDump: limit = 63; break;
+            case DBTypes.dbtOracle:
+            case DBTypes.dbtOracleDump: limit = 30; break;
             case DBTypes.dbtMSSQL:
             case DBTypes.dbtAzure:
-            case DBTypes.dbtDB2: limit = 128; break;
+            case DBTypes.dbtSQLServerDump:
+            case DBTypes.dbtDB2:
+            case DBTypes.dbtDB2Dump: limit = 128; break;
             case DBTypes.dbtFirebird:
+            case DBTypes.dbtFirebirdDump:
             case DBTypes.dbtInterbase: limit = 31; break;
             default: return;
         }

@@ -191,6 +191,34 @@ namespace Interlayer.Tests
         }
 
         [Fact]
+        public void APlainConnectionIsCompatibleWithNothing()
+        {
+            InterlayerConnectionInfo info = Create(DBTypes.DATABASE_INFORMIX);
+            InterlayerConnectionInfo clone = info.Clone();
+
+            Assert.Empty(info.GetCompatibilityDatabaseList());
+            Assert.Empty(info.GetCompatibilityQueryList());
+            Assert.False(info.IsCompatibilityWithDatabase(ProductDatabase.mysql));
+            Assert.False(info.IsCompatibilityWithQuery(ProductDatabase.mysql));
+            Assert.Empty(clone.GetCompatibilityDatabaseList());
+        }
+
+        [Fact]
+        public void CloneKeepsTheFlagsOfItsClass()
+        {
+            PostgreSQLInterlayerConnectionInfo postgre = (PostgreSQLInterlayerConnectionInfo)Create(DBTypes.DATABASE_POSTGRES);
+            postgre._isHeroku = postgre._bUseSSL = postgre._bUseSSH = true;
+            MySQLInterlayerConnectionInfo mysql = (MySQLInterlayerConnectionInfo)Create(DBTypes.DATABASE_MYSQL);
+            mysql._bUseSSL = mysql._bUseSSH = true;
+
+            PostgreSQLInterlayerConnectionInfo postgreClone = (PostgreSQLInterlayerConnectionInfo)postgre.Clone();
+            MySQLInterlayerConnectionInfo mysqlClone = (MySQLInterlayerConnectionInfo)mysql.Clone();
+
+            Assert.True(postgreClone._isHeroku && postgreClone._bUseSSL && postgreClone._bUseSSH);
+            Assert.True(mysqlClone._bUseSSL && mysqlClone._bUseSSH);
+        }
+
+        [Fact]
         public void AbortSetsTheEnginesSharedFlag()
         {
             InterlayerConnectionInfo info = Create(DBTypes.DATABASE_ORACLE);

@@ -90,6 +90,13 @@ namespace Interlayer.Tests
         [InlineData(DBTypes.dbtPostgre, 63)]
         [InlineData(DBTypes.dbtMSSQL, 128)]
         [InlineData(DBTypes.dbtFirebird, 31)]
+        [InlineData(DBTypes.dbtMySQLDump, 64)]
+        [InlineData(DBTypes.dbtPostgreSQLDump, 63)]
+        [InlineData(DBTypes.dbtSQLServerDump, 128)]
+        [InlineData(DBTypes.dbtDB2Dump, 128)]
+        [InlineData(DBTypes.dbtOracleDump, 30)]
+        [InlineData(DBTypes.dbtFirebirdDump, 31)]
+        [InlineData(DBTypes.dbtAccess, 64)]
         [InlineData(DBTypes.dbtSQLite, 200)]
         public void EachEngineKeepsItsLongestName(DBTypes dbType, int limit)
         {
@@ -133,7 +140,6 @@ namespace Interlayer.Tests
         [Fact]
         public void TablesPageCutsTheDestinationTables()
         {
-            database->m_TablesListConDst_pos = database->m_Tables.m_pNextPosition;
             InterlayerTablesOptions options = new InterlayerTablesOptions();
             options.Load(new CILTreeElement("tables", database), Settings(DBTypes.DATABASE_MYSQL, DBTypes.DATABASE_ORACLE));
 
