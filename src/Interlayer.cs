@@ -370,6 +370,11 @@ namespace Interlayer {
                     _page.AddCacheRow(_cacheRow);
                     _ReadRowCount++;
                 }
+            } catch (ILException) {
+                // AddValue wraps the abort of StopLoadData in an ILException; the abort goes on.
+                if ((Thread.CurrentThread.ThreadState & ThreadState.AbortRequested) == 0) {
+                    throw;
+                }
             } finally {
                 _loadDataEvent.Set();
             }
