@@ -62,8 +62,9 @@ namespace Interlayer.Settings
                         NativeMethods.SetProcessType(settings.m_pStructureConfig, ProcessType.Synchronization);
                     }
 
-                    // The handler is added on every run, so starting the same job twice subscribes
-                    // it twice.
+                    // The handler is removed before it is added, so a job started again records each
+                    // table once.
+                    settings.AddRecordsFromHistoryTableHandleEvent -= new InterlayerSettings.AddRecordsFromHistoryTableEventHandler(AddRecordsFromHistory);
                     settings.AddRecordsFromHistoryTableHandleEvent += new InterlayerSettings.AddRecordsFromHistoryTableEventHandler(AddRecordsFromHistory);
                     settings.OperationStart(m_bCommandLine);
                 }
@@ -469,6 +470,10 @@ namespace Interlayer.Settings
 
         public void UpdateSessionName(string name)
         {
+            foreach (var job in m_jobsList)
+            {
+                job.UpdateSessionName(name);
+            }
         }
        
         public void Serialize(Serializer serializable)

@@ -28,11 +28,13 @@ namespace Interlayer.Settings
         public event AddRecordsFromHistoryTableEventHandler AddRecordsFromHistoryTableHandleEvent;
 
         /// <summary>
-        /// Runs the pair's copy on its own thread; m_bComplite is set when the copy ends.
+        /// Runs the pair's copy on its own thread, clearing the stop of an earlier run; m_bComplite
+        /// is set when the copy ends.
         /// </summary>
         public unsafe void OperationStart(bool bCommandLine)
         {
             m_bComplite = false;
+            m_pStructureConfig->m_bStop = 0;
             Thread copyThread = new Thread(() =>
             {
                 try

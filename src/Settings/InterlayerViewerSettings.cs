@@ -21,11 +21,11 @@ namespace Interlayer.Settings
         }
 
         /// <summary>
-        /// Returns an empty string for every role.
+        /// The viewer database's name for every role; an empty string while none is set.
         /// </summary>
         public string GetDBName(DatabaseOnSettingsRole role)
         {
-            return "";
+            return m_pViewDatabase == null ? "" : m_pViewDatabase->m_Object.m_strName.ToString();
         }
 
         /// <summary>

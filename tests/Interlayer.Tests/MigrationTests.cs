@@ -53,10 +53,10 @@ namespace Interlayer.Tests
         }
 
         /// <summary>
-        /// The number of tables in the job's history list, read through IL since Mono's reflection
-        /// can't unbox a pointer field.
+        /// The names of the tables in the job's history list, read through IL since Mono's
+        /// reflection can't unbox a pointer field.
         /// </summary>
-        private static int HistoryCount(InterlayerMigrationJob job)
+        private static string[] History(InterlayerMigrationJob job)
         {
             DynamicMethod read = new DynamicMethod("history", typeof(IntPtr), new[] { typeof(InterlayerMigrationJob) }, typeof(MigrationTests).Module, true);
             ILGenerator il = read.GetILGenerator();
@@ -64,7 +64,7 @@ namespace Interlayer.Tests
             il.Emit(OpCodes.Ldfld, typeof(InterlayerMigrationJob).GetField("m_historyTablesList", BindingFlags.NonPublic | BindingFlags.Instance));
             il.Emit(OpCodes.Ret);
             HistoryTablesList* list = (HistoryTablesList*)(IntPtr)read.Invoke(null, new object[] { job });
-            return list == null ? 0 : list->m_Tables.m_nCount;
+            return list == null ? new string[0] : Names(&list->m_Tables);
         }
 
         [Fact]
@@ -91,7 +91,7 @@ namespace Interlayer.Tests
             Assert.Equal(new[] { "orders_id" }, Names(&copied->m_Fields));
             Assert.Equal(new[] { "orders", "items" }, Names(&syncDest->m_Tables));
             Assert.Equal(2, historyEvents);
-            Assert.Equal(2, HistoryCount(job));
+            Assert.Equal(2, History(job).Length);
         }
 
         [Fact]
@@ -116,18 +116,56 @@ namespace Interlayer.Tests
         }
 
         [Fact]
-        public void AStoppedPairCopiesNothingAndTheJobStillEnds()
+        public void AStoppedJobStartedAgainCopiesEveryTable()
         {
+            string[] names = new string[3000];
+            for (int i = 0; i < names.Length; i++)
+            {
+                names[i] = "t" + i;
+            }
             CFDDatabaseInfo* destination = Database(DBTypes.dbtOracle);
-            InterlayerSettings pair = Pair(MigrationDirectionType.Convertation, Database(DBTypes.dbtMyODBC, "orders"), destination);
             InterlayerMigrationJob job = new InterlayerMigrationJob();
-            job.SettingsList.Add(pair);
-            pair.OperationStop();
+            job.SettingsList.Add(Pair(MigrationDirectionType.Convertation, Database(DBTypes.dbtMyODBC, names), destination));
+            ManualResetEvent stopped = new ManualResetEvent(false);
+            job.CompleteHandleEvent += (s, args) => stopped.Set();
+            job.OperationStart(true);
+            job.OperationStop();
+            Assert.True(stopped.WaitOne(10000));
 
             RunToCompletion(job);
-            job.OperationStop();
 
-            Assert.Empty(Names(&destination->m_Tables));
+            Assert.Equal(3000, destination->m_Tables.m_nCount);
+        }
+
+        [Fact]
+        public void AJobRunTwiceRecordsEachTableOnceARun()
+        {
+            InterlayerMigrationJob job = new InterlayerMigrationJob();
+            job.SettingsList.Add(Pair(MigrationDirectionType.Synchronization, Database(DBTypes.dbtMyODBC, "readings", "devices"), Database(DBTypes.dbtPostgre)));
+
+            RunToCompletion(job);
+            RunToCompletion(job);
+
+            Assert.Equal(new[] { "readings", "devices", "readings", "devices" }, History(job));
+        }
+
+        [Fact]
+        public void JobsAndTheViewerTellTheirNames()
+        {
+            InterlayerJobs jobs = new InterlayerJobs();
+            InterlayerMigrationJob job = new InterlayerMigrationJob();
+            InterlayerSettings pair = new InterlayerSettings();
+            job.SettingsList.Add(pair);
+            jobs.JobsList.Add(job);
+            InterlayerViewerSettings viewer = new InterlayerViewerSettings();
+
+            jobs.UpdateSessionName("quarterly");
+
+            Assert.Equal("quarterly", job.NameJob);
+            Assert.Equal("quarterly", pair.m_settingName);
+            Assert.Equal("", viewer.GetDBName(DatabaseOnSettingsRole.dbroleNone));
+            viewer.m_pViewDatabase = CFDObjectInfo.New<CFDDatabaseInfo>("ledger", DBTypes.dbtPostgre);
+            Assert.Equal("ledger", viewer.GetDBName(DatabaseOnSettingsRole.dbroleNone));
         }
 
         [Fact]
@@ -160,14 +198,14 @@ namespace Interlayer.Tests
             job.SettingsList.Add(Pair(MigrationDirectionType.Synchronization, Database(DBTypes.dbtMyODBC, "orders"), Database(DBTypes.dbtPostgre)));
             jobs.JobsList.Add(job);
             RunToCompletion(job);
-            Assert.Equal(1, HistoryCount(job));
+            Assert.Single(History(job));
 
             jobs.Dispose();
 
             Assert.Empty(jobs.JobsList);
             Assert.Null(job.BackWorker);
             Assert.Empty(job.SettingsList);
-            Assert.Equal(0, HistoryCount(job));
+            Assert.Empty(History(job));
             Assert.Equal(ProductDatabase.db2Dump, jobs.GetDBCoreType(DBTypes.DBTYPE_DB2DUMP));
         }
     }
