@@ -312,9 +312,9 @@ namespace Interlayer
         {
           if (value != null)
           {
-            // The 64-bit value is narrowed with an unchecked cast, so anything beyond the Int32
-            // range wraps around: 4294967297 becomes 1.
-            CFDVariant* result = Module1.arc(value, (int)Convert.ToInt64(val), DataTypes.fdNumeric);
+            // The 64-bit value is narrowed with a checked cast, so anything beyond the Int32
+            // range throws OverflowException after the buffer is freed.
+            CFDVariant* result = Module1.arc(value, checked((int)Convert.ToInt64(val)), DataTypes.fdNumeric);
             constructed = true;
             return result;
           }

@@ -28,6 +28,12 @@ namespace ExporterAPI {
             }
             _fdSettings = settings;
         }
+        /// <summary>
+        /// Frees the settings block once no exporter holds this object.
+        /// </summary>
+        unsafe ~ILExporterSettings() {
+            Marshal.FreeHGlobal((IntPtr)_fdSettings);
+        }
         public unsafe FDExporterSettings* GetFdSettings() {
             return _fdSettings;
         }
@@ -178,6 +184,7 @@ namespace ExporterAPI {
             }
         }
         public unsafe void SetSettings(ILExporterSettings setings) {
+            _ilSettings = setings;
             _fdExporter->SetSettings(setings.GetFdSettings());
         }
         public unsafe bool CopyTmpFileToOut() {

@@ -316,9 +316,7 @@ namespace Interlayer.Options
                     bool pValueIsNull = Module1.arh(Module1.arl(data)) != 0;
 
                     condition = new ItemFilterCondition(Condition2String(Module1.ark(data), pValueIsNull), Module1.ark(data));
-                    // Unlike LoadFilter, the added-condition text is always built as if the value
-                    // were not null.
-                    conditionAdd = new ItemFilterConditionAdd(ConditionAdded2String(Module1.arm(data), false), Module1.arm(data));
+                    conditionAdd = new ItemFilterConditionAdd(ConditionAdded2String(Module1.arm(data), pValueIsNull), Module1.arm(data));
                     str = new string(Module1.aoi(Module1.arl(data)));
                     filterItem = new FilterItem(field, condition, conditionAdd, str, tag);
 

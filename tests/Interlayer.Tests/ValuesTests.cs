@@ -45,6 +45,7 @@ namespace Interlayer.Tests
             Assert.Equal(DataTypes.fdText, text->m_nType);
             Assert.Equal("not a number", ILVariant.GetValueAsString(text));
             Assert.Throws<OverflowException>(() => { ILVariant.GetValueAsByte((object)300); });
+            Assert.Throws<OverflowException>(() => { ILVariant.GetValueAsLong((object)4294967297L); });
             Assert.True(ILVariant.GetValue(1, DataTypes.fdBoolean) == null);
             Assert.True(ILVariant.GetValue(null, DataTypes.fdText) == null);
             Assert.Equal(1, Module1.arh(Native.Value(null)));
