@@ -68,7 +68,7 @@ namespace Interlayer
     {
       // Returns a raw native pointer; this method neither copies nor frees the bytes, so their
       // lifetime stays with the variant passed in.
-      return Module1.axl(pValue);
+      return Module1.VariantGetBytes(pValue);
     }
 
     /// <summary>
@@ -113,7 +113,7 @@ namespace Interlayer
     {
       // Copies the native characters into a new managed string before returning, so the result
       // remains usable after the variant itself is released.
-      return new String(Module1.aoi(pValue));
+      return new String(Module1.VariantGetString(pValue));
     }
 
     /// <summary>
@@ -123,7 +123,7 @@ namespace Interlayer
     /// <returns>The requested value as a CLR object type.</returns>
     public unsafe static byte GetValueAsByte(CFDVariant* pValue)
     {
-      return (byte)Module1.axf(pValue);
+      return (byte)Module1.VariantGetByte(pValue);
     }
 
     /// <summary>
@@ -149,7 +149,7 @@ namespace Interlayer
           {
             // Convert.ToByte throws OverflowException for values outside 0..255 and
             // FormatException for text that does not parse; only FormatException is caught below.
-            CFDVariant* result = Module1.bbq(value, Convert.ToByte(val), DataTypes.fdNumeric);
+            CFDVariant* result = Module1.VariantConstruct(value, Convert.ToByte(val), DataTypes.fdNumeric);
             constructed = true;
             return result;
           }
@@ -185,7 +185,7 @@ namespace Interlayer
     public unsafe static Int16 GetValueAsShort(CFDVariant* pValue)
     {
       // Convert.ToInt16 throws OverflowException if the native value falls outside -32768..32767.
-      return Convert.ToInt16(Module1.axk(pValue));
+      return Convert.ToInt16(Module1.VariantGetShort(pValue));
     }
 
     /// <summary>
@@ -207,7 +207,7 @@ namespace Interlayer
           {
             // Convert.ToInt16 overflows outside -32768..32767, and that OverflowException is not
             // caught, so it reaches the caller after the buffer is freed.
-            CFDVariant* result = Module1.arc(value, Convert.ToInt16(val), DataTypes.fdNumeric);
+            CFDVariant* result = Module1.VariantConstruct(value, Convert.ToInt16(val), DataTypes.fdNumeric);
             constructed = true;
             return result;
           }
@@ -238,7 +238,7 @@ namespace Interlayer
     /// <returns>The requested value as a CLR object type.</returns>
     public unsafe static Int32 GetValueAsInt(CFDVariant* pValue)
     {
-      return (int)Module1.axj(pValue);
+      return (int)Module1.VariantGetInt(pValue);
     }
 
     /// <summary>
@@ -260,7 +260,7 @@ namespace Interlayer
           {
             // Convert.ToInt32 rounds fractional input to the nearest even integer, so 2.5 becomes
             // 2 and 3.5 becomes 4.
-            CFDVariant* result = Module1.bbq(value, Convert.ToInt32(val), DataTypes.fdNumeric);
+            CFDVariant* result = Module1.VariantConstruct(value, Convert.ToInt32(val), DataTypes.fdNumeric);
             constructed = true;
             return result;
           }
@@ -292,7 +292,7 @@ namespace Interlayer
     /// <returns>The requested value as a CLR object type.</returns>
     public unsafe static Int32 GetValueAsLong(CFDVariant* pValue)
     {
-      return (int)Module1.axi(pValue);
+      return (int)Module1.VariantGetLong(pValue);
     }
 
     /// <summary>
@@ -314,7 +314,7 @@ namespace Interlayer
           {
             // The 64-bit value is narrowed with a checked cast, so anything beyond the Int32
             // range throws OverflowException after the buffer is freed.
-            CFDVariant* result = Module1.arc(value, checked((int)Convert.ToInt64(val)), DataTypes.fdNumeric);
+            CFDVariant* result = Module1.VariantConstruct(value, checked((int)Convert.ToInt64(val)), DataTypes.fdNumeric);
             constructed = true;
             return result;
           }
@@ -344,7 +344,7 @@ namespace Interlayer
     /// <returns>The requested value as a CLR type.</returns>
     public unsafe static Single GetValueAsFloat(CFDVariant* pValue)
     {
-      return Module1.axh(pValue);
+      return Module1.VariantGetFloat(pValue);
     }
 
     /// <summary>
@@ -366,7 +366,7 @@ namespace Interlayer
           {
             // Convert.ToSingle keeps about seven significant digits, so 123456789 is stored as
             // 123456792.
-            CFDVariant* result = Module1.arc(value, Convert.ToSingle(val), DataTypes.fdNumeric);
+            CFDVariant* result = Module1.VariantConstruct(value, Convert.ToSingle(val), DataTypes.fdNumeric);
             constructed = true;
             return result;
           }
@@ -397,7 +397,7 @@ namespace Interlayer
     /// <returns>The requested value as a CLR type.</returns>
     public unsafe static Double GetValueAsDouble(CFDVariant* pValue)
     {
-      return Module1.axg(pValue); ;
+      return Module1.VariantGetDouble(pValue); ;
     }
 
     /// <summary>
@@ -417,7 +417,7 @@ namespace Interlayer
         {
           if (value != null)
           {
-            CFDVariant* result = Module1.arc(value, Convert.ToDouble(val), DataTypes.fdNumeric);
+            CFDVariant* result = Module1.VariantConstruct(value, Convert.ToDouble(val), DataTypes.fdNumeric);
             constructed = true;
             return result;
           }
@@ -463,7 +463,7 @@ namespace Interlayer
         {
           if (value != null)
           {
-            CFDVariant* result = Module1.arc(value, Convert.ToDateTime(val).ToOADate(), DataTypes.fdDateTime);
+            CFDVariant* result = Module1.VariantConstruct(value, Convert.ToDateTime(val).ToOADate(), DataTypes.fdDateTime);
             constructed = true;
             return result;
           }

@@ -2,31 +2,31 @@ using System;
 
 internal partial class Module1
 {
-    unsafe internal static int ItemListGetCount(ay* e) => *(int*)((nint)e + 12);
+    unsafe internal static int ItemListGetCount(CPtrList* e) => *(int*)((nint)e + 12);
 
-    unsafe internal static CFDFieldInfo** FieldListGetNext(az* e, __POSITION** rPosition)
+    unsafe internal static CFDFieldInfo** FieldListGetNext(CFieldInfoList* e, __POSITION** rPosition)
     {
-        az.CNode* i = *(az.CNode**)rPosition;
+        CFieldInfoList.CNode* i = *(CFieldInfoList.CNode**)rPosition;
         *(int*)rPosition = *(int*)i;
         return (CFDFieldInfo**)((nint)i + 8);
     }
 
-    unsafe internal static CFDIndexInfo** IndexListGetNext(ba* e, __POSITION** rPosition)
+    unsafe internal static CFDIndexInfo** IndexListGetNext(CIndexInfoList* e, __POSITION** rPosition)
     {
-        ba.CNode* i = *(ba.CNode**)rPosition;
+        CIndexInfoList.CNode* i = *(CIndexInfoList.CNode**)rPosition;
         *(int*)rPosition = *(int*)i;
         return (CFDIndexInfo**)((nint)i + 8);
     }
 
-    unsafe internal static void StringListRemoveAll(au* e)
+    unsafe internal static void StringListRemoveAll(CStringList* e)
     {
-        au.CNode* p = *(au.CNode**)((nint)e + 4);
+        CStringList.CNode* p = *(CStringList.CNode**)((nint)e + 4);
         if (p != null)
         {
             do
             {
-                aox((ATL.CString*)((nint)p + 8));
-                p = *(au.CNode**)p;
+                StringDestroy((ATL.CString*)((nint)p + 8));
+                p = *(CStringList.CNode**)p;
             }
             while (p != null);
         }
@@ -35,24 +35,24 @@ internal partial class Module1
         *(int*)((nint)e + 16) = 0;
         *(int*)((nint)e + 8) = 0;
         *(int*)((nint)e + 4) = 0;
-        anu(*(int*)((nint)e + 20));
+        PlexFreeDataChain(*(int*)((nint)e + 20));
 
         *(int*)((nint)e + 20) = 0;
     }
 
     unsafe internal static void DeletePointer(void* p) => NativeMethods.Delete(p);
 
-    unsafe internal static void FilterExceptionDestroy(Interlayer.Options.InterlayerFilterException* e) => aox((ATL.CString*)e);
+    unsafe internal static void FilterExceptionDestroy(Interlayer.Options.InterlayerFilterException* e) => StringDestroy((ATL.CString*)e);
 
     unsafe internal static Interlayer.Options.InterlayerFilterException* FilterExceptionAssign(Interlayer.Options.InterlayerFilterException* e, Interlayer.Options.InterlayerFilterException* i)
     {
-        aor((ATL.CString*)e, (ATL.CString*)i);
+        StringAssign((ATL.CString*)e, (ATL.CString*)i);
         return e;
     }
 
     unsafe internal static void* FilterItemInfoDelete(CFDFilterItemInfo* e, uint i)
     {
-        aqz(e);
+        FilterItemInfoDestroy(e);
         if ((i & 1) == 0x1)
         {
             NativeMethods.Delete(e);
@@ -60,19 +60,19 @@ internal partial class Module1
         return e;
     }
 
-    unsafe internal static void NodeListFreeNode(ax* e, ax.CNode* i)
+    unsafe internal static void NodeListFreeNode(CNodeList* e, CNodeList.CNode* i)
     {
         *(int*)i = *(int*)((nint)e + 16);
         *(int*)((nint)e + 16) = (int)i;
         *(int*)((nint)e + 12) = *(int*)((nint)e + 12) + -1;
         if (*(int*)((nint)e + 12) == 0)
         {
-            ax.CNode* n = *(ax.CNode**)((nint)e + 4);
+            CNodeList.CNode* n = *(CNodeList.CNode**)((nint)e + 4);
             if (n != null)
             {
                 do
                 {
-                    n = *(ax.CNode**)n;
+                    n = *(CNodeList.CNode**)n;
                 }
                 while (n != null);
             }
@@ -81,25 +81,25 @@ internal partial class Module1
             *(int*)((nint)e + 16) = 0;
             *(int*)((nint)e + 8) = 0;
             *(int*)((nint)e + 4) = 0;
-            anu(*(int*)((nint)e + 20));
+            PlexFreeDataChain(*(int*)((nint)e + 20));
 
             *(int*)((nint)e + 20) = 0;
         }
     }
 
-    unsafe internal static void ItemListFreeNode(ay* e, ay.CNode* i)
+    unsafe internal static void ItemListFreeNode(CPtrList* e, CPtrList.CNode* i)
     {
         *(int*)i = *(int*)((nint)e + 16);
         *(int*)((nint)e + 16) = (int)i;
         *(int*)((nint)e + 12) = *(int*)((nint)e + 12) + -1;
         if (*(int*)((nint)e + 12) == 0)
         {
-            ay.CNode* n = *(ay.CNode**)((nint)e + 4);
+            CPtrList.CNode* n = *(CPtrList.CNode**)((nint)e + 4);
             if (n != null)
             {
                 do
                 {
-                    n = *(ay.CNode**)n;
+                    n = *(CPtrList.CNode**)n;
                 }
                 while (n != null);
             }
@@ -108,20 +108,20 @@ internal partial class Module1
             *(int*)((nint)e + 16) = 0;
             *(int*)((nint)e + 8) = 0;
             *(int*)((nint)e + 4) = 0;
-            anu(*(int*)((nint)e + 20));
+            PlexFreeDataChain(*(int*)((nint)e + 20));
 
             *(int*)((nint)e + 20) = 0;
         }
     }
 
-    unsafe internal static void ItemListRemoveAll(ay* e)
+    unsafe internal static void ItemListRemoveAll(CPtrList* e)
     {
-        ay.CNode* i = *(ay.CNode**)((nint)e + 4);
+        CPtrList.CNode* i = *(CPtrList.CNode**)((nint)e + 4);
         if (i != null)
         {
             do
             {
-                i = *(ay.CNode**)i;
+                i = *(CPtrList.CNode**)i;
             }
             while (i != null);
         }
@@ -130,7 +130,7 @@ internal partial class Module1
         *(int*)((nint)e + 16) = 0;
         *(int*)((nint)e + 8) = 0;
         *(int*)((nint)e + 4) = 0;
-        anu(*(int*)((nint)e + 20));
+        PlexFreeDataChain(*(int*)((nint)e + 20));
 
         *(int*)((nint)e + 20) = 0;
     }
@@ -139,15 +139,15 @@ internal partial class Module1
     {
     }
 
-    unsafe internal static void StringVectorTidy(std.cf* e)
+    unsafe internal static void StringVectorTidy(std.StringVector* e)
     {
         if (*(int*)e != 0)
         {
-            ars((std._Container_base0*)e);
+            ContainerOrphanAll((std._Container_base0*)e);
             var i = *(ATL.CString**)((nint)e + 4);
             for (ATL.CString* n = *(ATL.CString**)e; n != i; n = (ATL.CString*)((nint)n + 4))
             {
-                aox(n);
+                StringDestroy(n);
             }
 
             NativeMethods.Delete(*(void**)e);
@@ -158,9 +158,9 @@ internal partial class Module1
         *(int*)((nint)e + 8) = 0;
     }
 
-    unsafe internal static void StringVectorDestroy(std.cf* e) => StringVectorTidy(e);
+    unsafe internal static void StringVectorDestroy(std.StringVector* e) => StringVectorTidy(e);
 
-    unsafe internal static void StdStringTidy(std.av* e)
+    unsafe internal static void StdStringTidy(std.StdString* e)
     {
         if (16u <= (uint)*(int*)((nint)e + 20))
         {
@@ -172,11 +172,11 @@ internal partial class Module1
         *(byte*)e = 0x0;
     }
 
-    unsafe internal static void VectorTidy(std.cp* e)
+    unsafe internal static void VectorTidy(std.Vector* e)
     {
         if (*(int*)e != 0)
         {
-            ars((std._Container_base0*)e);
+            ContainerOrphanAll((std._Container_base0*)e);
             NativeMethods.Delete(*(void**)e);
         }
 
@@ -327,9 +327,9 @@ internal partial class Module1
         return r;
     }
 
-    unsafe internal static void ApplicationInfoSetPath(CSchedulerApplicationInfo* e, ATL.CString* strPath) => aox(strPath);
+    unsafe internal static void ApplicationInfoSetPath(CSchedulerApplicationInfo* e, ATL.CString* strPath) => StringDestroy(strPath);
 
-    unsafe internal static void ApplicationInfoSetFilePath(CSchedulerApplicationInfo* e, ATL.CString* strFilePath) => aox(strFilePath);
+    unsafe internal static void ApplicationInfoSetFilePath(CSchedulerApplicationInfo* e, ATL.CString* strFilePath) => StringDestroy(strFilePath);
 
     unsafe internal static CSchedulerTaskInfo* TaskInfoInit(CSchedulerTaskInfo* e) => e;
 
@@ -382,17 +382,17 @@ internal partial class Module1
 
     unsafe internal static int SchedulerServiceCheck(CSchedulerService* e) => 1;
 
-    unsafe internal static bool StringsEqual(ATL.CString* str1, ATL.CString* str2) => asn(str1, str2->GetString()) == 0 ? true : false;
+    unsafe internal static bool StringsEqual(ATL.CString* str1, ATL.CString* str2) => StringCompare(str1, str2->GetString()) == 0 ? true : false;
 
-    unsafe internal static void TaskListRemoveAll(cr* e)
+    unsafe internal static void TaskListRemoveAll(CSchedulerTaskList* e)
     {
-        cr.CNode* p = *(cr.CNode**)((nint)e + 4);
+        CSchedulerTaskList.CNode* p = *(CSchedulerTaskList.CNode**)((nint)e + 4);
         if (p != null)
         {
             do
             {
-                adk((CSchedulerTask*)((nint)p + 8));
-                p = *(cr.CNode**)p;
+                SchedulerTaskDestroy((CSchedulerTask*)((nint)p + 8));
+                p = *(CSchedulerTaskList.CNode**)p;
             }
             while (p != null);
         }
@@ -401,7 +401,7 @@ internal partial class Module1
         *(int*)((nint)e + 16) = 0;
         *(int*)((nint)e + 8) = 0;
         *(int*)((nint)e + 4) = 0;
-        anu(*(int*)((nint)e + 20));
+        PlexFreeDataChain(*(int*)((nint)e + 20));
 
         *(int*)((nint)e + 20) = 0;
     }
@@ -428,7 +428,7 @@ internal partial class Module1
                     s = 17895697;
                 }
                 var r = s * 120;
-                aub(ar, n, r);
+                ArchiveWrite(ar, n, r);
                 i = i - s;
                 n = (CSchedulerTask*)((int)r + (nint)n);
             }
@@ -447,7 +447,7 @@ internal partial class Module1
                 s = 17895697;
             }
             var y = s * 120;
-            if (aua(ar, t, y) != y)
+            if (ArchiveRead(ar, t, y) != y)
             {
                 AfxThrowArchiveException(3, 0);
                 return;
@@ -478,7 +478,7 @@ internal partial class Module1
                 {
                     s = 536870911;
                 }
-                aub(ar, n, s << 2);
+                ArchiveWrite(ar, n, s << 2);
                 i = i - s;
                 n = (_TASK_TRIGGER**)((int)(s << 2) + (nint)n);
             }
@@ -497,7 +497,7 @@ internal partial class Module1
                 s = 536870911;
             }
             var r = s << 2;
-            if (aua(ar, t, r) != r)
+            if (ArchiveRead(ar, t, r) != r)
             {
                 AfxThrowArchiveException(3, 0);
                 return;
@@ -1022,21 +1022,21 @@ internal partial class Module1
         return true;
     }
 
-    unsafe internal static void SessionManagerExceptionDestroy(CA2MSessionManagerException* e) => aox((ATL.CString*)e);
+    unsafe internal static void SessionManagerExceptionDestroy(CA2MSessionManagerException* e) => StringDestroy((ATL.CString*)e);
 
     unsafe internal static CA2MSessionManagerException* SessionManagerExceptionAssign(CA2MSessionManagerException* e, CA2MSessionManagerException* i)
     {
-        aor((ATL.CString*)e, (ATL.CString*)i);
+        StringAssign((ATL.CString*)e, (ATL.CString*)i);
         return e;
     }
 
-    unsafe internal static au* SessionManagerGetFirstList(CA2MSessionManager* e) => ahl(*(int*)((nint)e + 20));
+    unsafe internal static CStringList* SessionManagerGetFirstList(CA2MSessionManager* e) => SessionsGetFirstList(*(int*)((nint)e + 20));
 
-    unsafe internal static au* SessionManagerGetSecondList(CA2MSessionManager* e) => ahp(*(int*)((nint)e + 20));
+    unsafe internal static CStringList* SessionManagerGetSecondList(CA2MSessionManager* e) => SessionsGetSecondList(*(int*)((nint)e + 20));
 
     unsafe internal static void SessionManagerReset(CA2MSessionManager* e)
     {
-        aib(*(int*)((nint)e + 24));
+        SessionsReset(*(int*)((nint)e + 24));
         *(int*)((nint)e + 20) = *(int*)((nint)e + 24);
     }
 
@@ -1061,7 +1061,7 @@ internal partial class Module1
                 {
                     s = 134217727;
                 }
-                aub(ar, n, s << 4);
+                ArchiveWrite(ar, n, s << 4);
                 i = i - s;
                 n = (CA2MSessionInfo*)((int)(s << 4) + (nint)n);
             }
@@ -1080,7 +1080,7 @@ internal partial class Module1
                 s = 134217727;
             }
             var r = s << 4;
-            if (aua(ar, t, r) != r)
+            if (ArchiveRead(ar, t, r) != r)
             {
                 AfxThrowArchiveException(3, 0);
                 return;

@@ -41,7 +41,7 @@ public unsafe struct CFDCoreCopy
         }
     }
 
-    private static CFDObjectInfo* Find(ay* list, void* pObject)
+    private static CFDObjectInfo* Find(CPtrList* list, void* pObject)
     {
         string name = ((CFDObjectInfo*)pObject)->m_strName.ToString();
         for (__POSITION* node = list->m_pNextPosition; node != null; node = node->m_pNextPosition)

@@ -9,9 +9,9 @@ using System.Runtime.InteropServices;
 namespace std
 {
     public struct _Container_base0 { }
-    public struct av { }
-    public struct cf { }
-    public struct cp { }
+    public struct StdString { }
+    public struct StringVector { }
+    public struct Vector { }
 }
 
 public struct CArchive { }
@@ -39,19 +39,19 @@ internal partial class Module1
 {
     private static PlatformNotSupportedException NotHere(string what) => new PlatformNotSupportedException(what + " needs the 32-bit Windows process.");
 
-    unsafe internal static void aox(ATL.CString* str) => str->Empty();
+    unsafe internal static void StringDestroy(ATL.CString* str) => str->Empty();
 
-    unsafe internal static void aor(ATL.CString* target, ATL.CString* source) => target->SetString(source->ToString());
+    unsafe internal static void StringAssign(ATL.CString* target, ATL.CString* source) => target->SetString(source->ToString());
 
-    unsafe internal static int asn(ATL.CString* str, char* other) => string.CompareOrdinal(str->ToString(), new string(other));
+    unsafe internal static int StringCompare(ATL.CString* str, char* other) => string.CompareOrdinal(str->ToString(), new string(other));
 
-    internal static void anu(int pBlocks) => throw NotHere("CPlex");
+    internal static void PlexFreeDataChain(int pBlocks) => throw NotHere("CPlex");
 
-    unsafe internal static void ars(std._Container_base0* container) => throw NotHere("The C++ container");
+    unsafe internal static void ContainerOrphanAll(std._Container_base0* container) => throw NotHere("The C++ container");
 
-    unsafe internal static void aub(CArchive* ar, void* lpBuf, uint nMax) => throw NotHere("CArchive");
+    unsafe internal static void ArchiveWrite(CArchive* ar, void* lpBuf, uint nMax) => throw NotHere("CArchive");
 
-    unsafe internal static uint aua(CArchive* ar, void* lpBuf, uint nMax) => throw NotHere("CArchive");
+    unsafe internal static uint ArchiveRead(CArchive* ar, void* lpBuf, uint nMax) => throw NotHere("CArchive");
 
     internal static void AfxThrowInvalidArgException() => throw new ArgumentException();
 

@@ -93,7 +93,7 @@ namespace Interlayer.Connections
         /// <summary>
         /// Releases the native connection info and the session manager.
         /// </summary>
-        protected void axt()
+        protected void ReleaseNativeInfo()
         {
             if (_pDBConnectionInfo != null)
             {

@@ -441,7 +441,7 @@ namespace Interlayer.Connections
         /// </summary>
         public unsafe void AbortConection()
         {
-            *Module1.zd = 1;
+            *Module1.AbortFlag = 1;
             _isConnectionAborted = true;
         }
 
@@ -476,14 +476,14 @@ namespace Interlayer.Connections
         public unsafe bool IsCompatibilityWithDatabase(ProductDatabase product)
         {
             DBTypes dbType = GetDBType(product);
-            return Module1.aob(_pDBConnectionInfo, dbType);
+            return Module1.ConnectionInfoIsDatabaseCompatible(_pDBConnectionInfo, dbType);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool IsCompatibilityWithQuery(ProductDatabase product)
         {
             DBTypes dbType = GetDBType(product);
-            return Module1.aoa(_pDBConnectionInfo, dbType);
+            return Module1.ConnectionInfoIsQueryCompatible(_pDBConnectionInfo, dbType);
         }
 
         /// <summary>
@@ -497,7 +497,7 @@ namespace Interlayer.Connections
             ProductDatabase productType;
             __POSITION* object_db;
             List<ProductDatabase> objList = new List<ProductDatabase>();
-            object_db = *(__POSITION**)((byte*)Module1.anz(_pDBConnectionInfo) + 4);
+            object_db = *(__POSITION**)((byte*)Module1.ConnectionInfoGetDatabaseCompatibility(_pDBConnectionInfo) + 4);
             if (object_db != null)
             {
                 do
@@ -583,7 +583,7 @@ namespace Interlayer.Connections
             ProductDatabase productType;
             __POSITION* object_db;
             List<ProductDatabase> objList = new List<ProductDatabase>();
-            object_db = *(__POSITION**)((byte*)Module1.any(_pDBConnectionInfo) + 4);
+            object_db = *(__POSITION**)((byte*)Module1.ConnectionInfoGetQueryCompatibility(_pDBConnectionInfo) + 4);
             if (object_db != null)
             {
                 do
@@ -913,7 +913,7 @@ namespace Interlayer.Connections
         [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            axt();
+            ReleaseNativeInfo();
         }
 
 

@@ -20,8 +20,8 @@ public unsafe struct CFDDatabaseConnectionInfo
     public AuthType m_nAuthentication;
     public bool m_bTLS_1_2_Protocol;
     public bool m_bAzureEncrypted;
-    public ay m_DatabaseCompatibility;
-    public ay m_QueryCompatibility;
+    public CPtrList m_DatabaseCompatibility;
+    public CPtrList m_QueryCompatibility;
 
     /// <summary>
     /// Engines by code: whether it is a dump (a destination only), and whether it can hold sync
@@ -112,17 +112,17 @@ internal partial class Module1
     /// <summary>
     /// The engine's shared abort flag.
     /// </summary>
-    unsafe internal static readonly int* zd = (int*)NativeMethods.New(4);
+    unsafe internal static readonly int* AbortFlag = (int*)NativeMethods.New(4);
 
-    unsafe internal static ay* anz(CFDDatabaseConnectionInfo* pInfo) => &pInfo->m_DatabaseCompatibility;
+    unsafe internal static CPtrList* ConnectionInfoGetDatabaseCompatibility(CFDDatabaseConnectionInfo* pInfo) => &pInfo->m_DatabaseCompatibility;
 
-    unsafe internal static ay* any(CFDDatabaseConnectionInfo* pInfo) => &pInfo->m_QueryCompatibility;
+    unsafe internal static CPtrList* ConnectionInfoGetQueryCompatibility(CFDDatabaseConnectionInfo* pInfo) => &pInfo->m_QueryCompatibility;
 
-    unsafe internal static bool aob(CFDDatabaseConnectionInfo* pInfo, DBTypes dbType) => Contains(anz(pInfo), dbType);
+    unsafe internal static bool ConnectionInfoIsDatabaseCompatible(CFDDatabaseConnectionInfo* pInfo, DBTypes dbType) => Contains(ConnectionInfoGetDatabaseCompatibility(pInfo), dbType);
 
-    unsafe internal static bool aoa(CFDDatabaseConnectionInfo* pInfo, DBTypes dbType) => Contains(any(pInfo), dbType);
+    unsafe internal static bool ConnectionInfoIsQueryCompatible(CFDDatabaseConnectionInfo* pInfo, DBTypes dbType) => Contains(ConnectionInfoGetQueryCompatibility(pInfo), dbType);
 
-    unsafe private static bool Contains(ay* list, DBTypes dbType)
+    unsafe private static bool Contains(CPtrList* list, DBTypes dbType)
     {
         for (__POSITION* node = list->m_pNextPosition; node != null; node = node->m_pNextPosition)
         {

@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 public unsafe struct CFDFilterInfo
 {
     [FieldOffset(4)]
-    public ay m_Items;
+    public CPtrList m_Items;
 }
 
 /// <summary>
@@ -25,20 +25,20 @@ public unsafe struct CFDFilterItemInfo
 
 internal partial class Module1
 {
-    unsafe internal static ATL.CString* arj(CFDFilterItemInfo* pItem) => &pItem->m_strFieldName;
+    unsafe internal static ATL.CString* FilterItemGetFieldName(CFDFilterItemInfo* pItem) => &pItem->m_strFieldName;
 
-    unsafe internal static CFDFieldInfo* ari(CFDFilterItemInfo* pItem) => pItem->m_pFieldInfo;
+    unsafe internal static CFDFieldInfo* FilterItemGetFieldInfo(CFDFilterItemInfo* pItem) => pItem->m_pFieldInfo;
 
-    unsafe internal static FilterCondition ark(CFDFilterItemInfo* pItem) => pItem->m_nCondition;
+    unsafe internal static FilterCondition FilterItemGetCondition(CFDFilterItemInfo* pItem) => pItem->m_nCondition;
 
-    unsafe internal static FilterConditionAdd arm(CFDFilterItemInfo* pItem) => pItem->m_nConditionAdd;
+    unsafe internal static FilterConditionAdd FilterItemGetConditionAdd(CFDFilterItemInfo* pItem) => pItem->m_nConditionAdd;
 
-    unsafe internal static CFDVariant* arl(CFDFilterItemInfo* pItem) => &pItem->m_Value;
+    unsafe internal static CFDVariant* FilterItemGetValue(CFDFilterItemInfo* pItem) => &pItem->m_Value;
 
     /// <summary>
     /// Releases an item's data; the item itself is left to its owner.
     /// </summary>
-    unsafe internal static void aqz(CFDFilterItemInfo* pItem)
+    unsafe internal static void FilterItemInfoDestroy(CFDFilterItemInfo* pItem)
     {
         pItem->m_strFieldName.Empty();
         CFDVariant.Release(&pItem->m_Value);
@@ -47,12 +47,12 @@ internal partial class Module1
     /// <summary>
     /// Releases every item of a filter and empties its list.
     /// </summary>
-    unsafe internal static void ara(CFDFilterInfo* pFilter)
+    unsafe internal static void FilterInfoRemoveAll(CFDFilterInfo* pFilter)
     {
         for (__POSITION* node = pFilter->m_Items.m_pNextPosition; node != null; node = node->m_pNextPosition)
         {
             CFDFilterItemInfo* item = node->m_pData;
-            aqz(item);
+            FilterItemInfoDestroy(item);
             NativeMethods.Delete(item);
         }
         pFilter->m_Items.RemoveAll();
@@ -61,5 +61,5 @@ internal partial class Module1
     /// <summary>
     /// Unlinks a node from an item list; the list's count follows.
     /// </summary>
-    unsafe internal static void aaf(ay* pList, __POSITION* pNode) => pList->RemoveAt(pNode);
+    unsafe internal static void ItemListRemoveAt(CPtrList* pList, __POSITION* pNode) => pList->RemoveAt(pNode);
 }

@@ -12,7 +12,7 @@ public struct CFDConfigInfo
 /// </summary>
 public struct HistoryTablesList
 {
-    public ay m_Tables;
+    public CPtrList m_Tables;
 }
 
 internal static unsafe partial class NativeMethods

@@ -28,7 +28,7 @@ public unsafe struct __POSITION_DATA
 /// The engine's list of pointers: its head node at byte 4, its tail and its node count.
 /// </summary>
 [StructLayout(LayoutKind.Explicit, Size = 24)]
-public unsafe struct ay
+public unsafe struct CPtrList
 {
     [FieldOffset(4)]
     public __POSITION* m_pNextPosition;
@@ -121,8 +121,8 @@ public unsafe struct CFDObjectInfo
 public unsafe struct CFDDatabaseInfo
 {
     public CFDObjectInfo m_Object;
-    public ay m_Tables;
-    public ay m_Queries;
+    public CPtrList m_Tables;
+    public CPtrList m_Queries;
     /// <summary>
     /// The head of the tables list, under the name the tables page reads.
     /// </summary>
@@ -142,9 +142,9 @@ public unsafe struct CFDDatabaseInfo
 public unsafe struct CFDTableInfo
 {
     public CFDObjectInfo m_Object;
-    public ay m_Fields;
-    public ay m_Indexes;
-    public ay m_ForignKeys;
+    public CPtrList m_Fields;
+    public CPtrList m_Indexes;
+    public CPtrList m_ForignKeys;
 
     public int IndexesCount => m_Indexes.m_nCount;
 

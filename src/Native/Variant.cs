@@ -99,39 +99,37 @@ internal partial class Module1
     [ThreadStatic]
     private static IntPtr binaryText;
 
-    unsafe internal static CFDVariant* bbq(CFDVariant* pValue, byte value, DataTypes type) => CFDVariant.Construct(pValue, value, type);
+    unsafe internal static CFDVariant* VariantConstruct(CFDVariant* pValue, byte value, DataTypes type) => CFDVariant.Construct(pValue, value, type);
 
-    unsafe internal static CFDVariant* bbq(CFDVariant* pValue, int value, DataTypes type) => CFDVariant.Construct(pValue, value, type);
+    unsafe internal static CFDVariant* VariantConstruct(CFDVariant* pValue, int value, DataTypes type) => CFDVariant.Construct(pValue, value, type);
 
-    unsafe internal static CFDVariant* arc(CFDVariant* pValue, short value, DataTypes type) => CFDVariant.Construct(pValue, value, type);
+    unsafe internal static CFDVariant* VariantConstruct(CFDVariant* pValue, short value, DataTypes type) => CFDVariant.Construct(pValue, value, type);
 
-    unsafe internal static CFDVariant* arc(CFDVariant* pValue, int value, DataTypes type) => CFDVariant.Construct(pValue, value, type);
+    unsafe internal static CFDVariant* VariantConstruct(CFDVariant* pValue, float value, DataTypes type) => CFDVariant.Construct(pValue, value, type);
 
-    unsafe internal static CFDVariant* arc(CFDVariant* pValue, float value, DataTypes type) => CFDVariant.Construct(pValue, value, type);
+    unsafe internal static CFDVariant* VariantConstruct(CFDVariant* pValue, double value, DataTypes type) => CFDVariant.Construct(pValue, value, type);
 
-    unsafe internal static CFDVariant* arc(CFDVariant* pValue, double value, DataTypes type) => CFDVariant.Construct(pValue, value, type);
-
-    unsafe internal static byte axf(CFDVariant* pValue) => (byte)CFDVariant.GetNumber(pValue);
+    unsafe internal static byte VariantGetByte(CFDVariant* pValue) => (byte)CFDVariant.GetNumber(pValue);
 
     /// <summary>
     /// The value unshortened, for the caller's Convert.ToInt16 to check its range.
     /// </summary>
-    unsafe internal static double axk(CFDVariant* pValue) => CFDVariant.GetNumber(pValue);
+    unsafe internal static double VariantGetShort(CFDVariant* pValue) => CFDVariant.GetNumber(pValue);
 
-    unsafe internal static int axj(CFDVariant* pValue) => (int)CFDVariant.GetNumber(pValue);
+    unsafe internal static int VariantGetInt(CFDVariant* pValue) => (int)CFDVariant.GetNumber(pValue);
 
     /// <summary>
     /// The value as a C++ long, 32 bits.
     /// </summary>
-    unsafe internal static int axi(CFDVariant* pValue) => (int)CFDVariant.GetNumber(pValue);
+    unsafe internal static int VariantGetLong(CFDVariant* pValue) => (int)CFDVariant.GetNumber(pValue);
 
-    unsafe internal static float axh(CFDVariant* pValue) => (float)CFDVariant.GetNumber(pValue);
+    unsafe internal static float VariantGetFloat(CFDVariant* pValue) => (float)CFDVariant.GetNumber(pValue);
 
-    unsafe internal static double axg(CFDVariant* pValue) => CFDVariant.GetNumber(pValue);
+    unsafe internal static double VariantGetDouble(CFDVariant* pValue) => CFDVariant.GetNumber(pValue);
 
-    unsafe internal static byte* axl(CFDVariant* pValue) => (byte*)pValue->m_pData;
+    unsafe internal static byte* VariantGetBytes(CFDVariant* pValue) => (byte*)pValue->m_pData;
 
-    unsafe internal static int arh(CFDVariant* pValue) => pValue->m_bNull ? 1 : 0;
+    unsafe internal static int VariantIsNull(CFDVariant* pValue) => pValue->m_bNull ? 1 : 0;
 
     /// <summary>
     /// The value's text: a text variant's own characters, else the value written in the invariant
@@ -139,7 +137,7 @@ internal partial class Module1
     /// binary value's text is its bytes in hexadecimal, kept in this thread's buffer until the
     /// next binary value is read, since the variant's data holds the bytes.
     /// </summary>
-    unsafe internal static char* aoi(CFDVariant* pValue)
+    unsafe internal static char* VariantGetString(CFDVariant* pValue)
     {
         if (pValue->m_nType == DataTypes.fdBinary && !pValue->m_bNull)
         {

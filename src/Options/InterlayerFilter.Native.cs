@@ -51,14 +51,14 @@ namespace Interlayer.Options
             for (__POSITION* position = m_pFilterInfo->m_Items.m_pNextPosition; position != null; position = position->m_pNextPosition)
             {
                 CFDFilterItemInfo* item = position->m_pData;
-                bool valueIsNull = Module1.arh(Module1.arl(item)) != 0;
-                query.Append(position == m_pFilterInfo->m_Items.m_pNextPosition ? " WHERE " : " " + ConditionAdded2String(Module1.arm(item), valueIsNull) + " ");
-                query.Append(NativeMethods.QuoteName(m_nSrcDBType, Module1.arj(item)->ToString())).Append(' ').Append(Condition2String(Module1.ark(item), valueIsNull));
+                bool valueIsNull = Module1.VariantIsNull(Module1.FilterItemGetValue(item)) != 0;
+                query.Append(position == m_pFilterInfo->m_Items.m_pNextPosition ? " WHERE " : " " + ConditionAdded2String(Module1.FilterItemGetConditionAdd(item), valueIsNull) + " ");
+                query.Append(NativeMethods.QuoteName(m_nSrcDBType, Module1.FilterItemGetFieldName(item)->ToString())).Append(' ').Append(Condition2String(Module1.FilterItemGetCondition(item), valueIsNull));
                 if (!valueIsNull)
                 {
                     query.Append(" @p").Append(parameter++);
                 }
-                else if (Module1.ark(item) != FilterCondition.fdEqualTo && Module1.ark(item) != FilterCondition.fdNotEqualTo)
+                else if (Module1.FilterItemGetCondition(item) != FilterCondition.fdEqualTo && Module1.FilterItemGetCondition(item) != FilterCondition.fdNotEqualTo)
                 {
                     query.Append(" NULL");
                 }

@@ -224,7 +224,7 @@ namespace Interlayer.Options
             CFDFilterInfo* filter = m_pFilterInfo;
             if (filter != null)
             {
-                Module1.ara(filter);
+                Module1.FilterInfoRemoveAll(filter);
                 NativeMethods.Delete(filter);
                 m_pFilterInfo = null;
             }
@@ -251,13 +251,13 @@ namespace Interlayer.Options
 
                     CFDFilterItemInfo* fItemInfo = position->m_pData;
 
-                    FilterConditionAdd filterConditionAdd = Module1.arm(fItemInfo);
+                    FilterConditionAdd filterConditionAdd = Module1.FilterItemGetConditionAdd(fItemInfo);
 
-                    CFDVariant* pValue = Module1.arl(fItemInfo);
+                    CFDVariant* pValue = Module1.FilterItemGetValue(fItemInfo);
 
-                    FilterCondition filterCondition = Module1.ark(fItemInfo);
+                    FilterCondition filterCondition = Module1.FilterItemGetCondition(fItemInfo);
 
-                    ATL.CString* pField = Module1.arj(fItemInfo);
+                    ATL.CString* pField = Module1.FilterItemGetFieldName(fItemInfo);
 
                     ListViewItem item = listConditions.Items.Insert(listConditions.Items.Count, new string(pField->GetString()));
 
@@ -267,13 +267,13 @@ namespace Interlayer.Options
 
                     item.Tag = tag;
 
-                    bool pValueIsNull = Module1.arh(pValue) != 0;
+                    bool pValueIsNull = Module1.VariantIsNull(pValue) != 0;
 
                     item.SubItems.Add(Condition2String(filterCondition, pValueIsNull));
 
-                    item.SubItems.Add(new string(Module1.aoi(pValue)));
+                    item.SubItems.Add(new string(Module1.VariantGetString(pValue)));
 
-                    bool pValueIsNull2 = Module1.arh(pValue) != 0;
+                    bool pValueIsNull2 = Module1.VariantIsNull(pValue) != 0;
 
                     item.SubItems.Add(ConditionAdded2String(filterConditionAdd, pValueIsNull2));
                 }
@@ -311,13 +311,13 @@ namespace Interlayer.Options
 
                     CFDFilterItemInfo* data = position->m_pData;
 
-                    var field = new Item(new string(Module1.arj(data)->GetString()), (void*)Module1.ari(data));
+                    var field = new Item(new string(Module1.FilterItemGetFieldName(data)->GetString()), (void*)Module1.FilterItemGetFieldInfo(data));
 
-                    bool pValueIsNull = Module1.arh(Module1.arl(data)) != 0;
+                    bool pValueIsNull = Module1.VariantIsNull(Module1.FilterItemGetValue(data)) != 0;
 
-                    condition = new ItemFilterCondition(Condition2String(Module1.ark(data), pValueIsNull), Module1.ark(data));
-                    conditionAdd = new ItemFilterConditionAdd(ConditionAdded2String(Module1.arm(data), pValueIsNull), Module1.arm(data));
-                    str = new string(Module1.aoi(Module1.arl(data)));
+                    condition = new ItemFilterCondition(Condition2String(Module1.FilterItemGetCondition(data), pValueIsNull), Module1.FilterItemGetCondition(data));
+                    conditionAdd = new ItemFilterConditionAdd(ConditionAdded2String(Module1.FilterItemGetConditionAdd(data), pValueIsNull), Module1.FilterItemGetConditionAdd(data));
+                    str = new string(Module1.VariantGetString(Module1.FilterItemGetValue(data)));
                     filterItem = new FilterItem(field, condition, conditionAdd, str, tag);
 
                     list.Add(filterItem);
@@ -365,13 +365,13 @@ namespace Interlayer.Options
                 {
                     // Frees the item data first and then unlinks the node, so the list never holds
                     // a position whose data is gone.
-                    Module1.aqz(item);
+                    Module1.FilterItemInfoDestroy(item);
                     NativeMethods.Delete(item);
                 }
 
                 // The item list starts 4 bytes into the filter info, and the node is unlinked
                 // there.
-                Module1.aaf((ay*)((byte*)m_pFilterInfo + 4), tag);
+                Module1.ItemListRemoveAt((CPtrList*)((byte*)m_pFilterInfo + 4), tag);
             }
 
             // The row is removed even when its tag holds no position, keeping the view in step

@@ -19,7 +19,7 @@ namespace Interlayer.Options
             {
                 return "";
             }
-            return new string(Module1.aoi(m_pRecordset->GetValue(iRow, iColumn)));
+            return new string(Module1.VariantGetString(m_pRecordset->GetValue(iRow, iColumn)));
         }
 
         /// <summary>

@@ -222,12 +222,12 @@ namespace Interlayer.Tests
         public void AbortSetsTheEnginesSharedFlag()
         {
             InterlayerConnectionInfo info = Create(DBTypes.DATABASE_ORACLE);
-            *Module1.zd = 0;
+            *Module1.AbortFlag = 0;
 
             info.AbortConection();
 
             Assert.True(info.IsConnectionAborted);
-            Assert.Equal(1, *Module1.zd);
+            Assert.Equal(1, *Module1.AbortFlag);
         }
 
         [Fact]

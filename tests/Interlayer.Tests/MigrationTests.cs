@@ -32,7 +32,7 @@ namespace Interlayer.Tests
             };
         }
 
-        private static string[] Names(ay* list)
+        private static string[] Names(CPtrList* list)
         {
             var names = new System.Collections.Generic.List<string>();
             for (__POSITION* node = list->m_pNextPosition; node != null; node = node->m_pNextPosition)

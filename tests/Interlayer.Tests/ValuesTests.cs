@@ -48,7 +48,7 @@ namespace Interlayer.Tests
             Assert.Throws<OverflowException>(() => { ILVariant.GetValueAsLong((object)4294967297L); });
             Assert.True(ILVariant.GetValue(1, DataTypes.fdBoolean) == null);
             Assert.True(ILVariant.GetValue(null, DataTypes.fdText) == null);
-            Assert.Equal(1, Module1.arh(Native.Value(null)));
+            Assert.Equal(1, Module1.VariantIsNull(Native.Value(null)));
         }
 
         [Fact]
