@@ -123,7 +123,7 @@ namespace Interlayer
     /// <returns>The requested value as a CLR object type.</returns>
     public unsafe static byte GetValueAsByte(CFDVariant* pValue)
     {
-      return (byte)Module1.VariantGetByte(pValue);
+      return Module1.VariantGetByte(pValue);
     }
 
     /// <summary>
@@ -238,7 +238,7 @@ namespace Interlayer
     /// <returns>The requested value as a CLR object type.</returns>
     public unsafe static Int32 GetValueAsInt(CFDVariant* pValue)
     {
-      return (int)Module1.VariantGetInt(pValue);
+      return Module1.VariantGetInt(pValue);
     }
 
     /// <summary>
@@ -292,7 +292,7 @@ namespace Interlayer
     /// <returns>The requested value as a CLR object type.</returns>
     public unsafe static Int32 GetValueAsLong(CFDVariant* pValue)
     {
-      return (int)Module1.VariantGetLong(pValue);
+      return Module1.VariantGetLong(pValue);
     }
 
     /// <summary>
@@ -397,7 +397,7 @@ namespace Interlayer
     /// <returns>The requested value as a CLR type.</returns>
     public unsafe static Double GetValueAsDouble(CFDVariant* pValue)
     {
-      return Module1.VariantGetDouble(pValue); ;
+      return Module1.VariantGetDouble(pValue);
     }
 
     /// <summary>

@@ -196,7 +196,7 @@ namespace Interlayer {
             if (_cacheItemList != null) {
                 foreach (DataCacheItem cacheItem in _cacheItemList) {
                     if (cacheItem != null) {
-                        ((IDisposable)cacheItem).Dispose();
+                        cacheItem.Dispose();
                     }
                 }
                 IDisposable disposableList = (object)_cacheItemList as IDisposable;

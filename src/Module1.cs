@@ -382,7 +382,7 @@ internal partial class Module1
 
     unsafe internal static int SchedulerServiceCheck(CSchedulerService* e) => 1;
 
-    unsafe internal static bool StringsEqual(ATL.CString* str1, ATL.CString* str2) => StringCompare(str1, str2->GetString()) == 0 ? true : false;
+    unsafe internal static bool StringsEqual(ATL.CString* str1, ATL.CString* str2) => StringCompare(str1, str2->GetString()) == 0;
 
     unsafe internal static void TaskListRemoveAll(CSchedulerTaskList* e)
     {

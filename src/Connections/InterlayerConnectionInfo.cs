@@ -495,21 +495,21 @@ namespace Interlayer.Connections
         public unsafe List<ProductDatabase> GetCompatibilityDatabaseList()
         {
             ProductDatabase productType;
-            __POSITION* object_db;
+            __POSITION* nextPosition;
             List<ProductDatabase> objList = new List<ProductDatabase>();
-            object_db = *(__POSITION**)((byte*)Module1.ConnectionInfoGetDatabaseCompatibility(_pDBConnectionInfo) + 4);
-            if (object_db != null)
+            nextPosition = *(__POSITION**)((byte*)Module1.ConnectionInfoGetDatabaseCompatibility(_pDBConnectionInfo) + 4);
+            if (nextPosition != null)
             {
                 do
                 {
-                    __POSITION* object1 = object_db;
-                    object_db = *(__POSITION**)object1;
+                    __POSITION* position = nextPosition;
+                    nextPosition = *(__POSITION**)position;
 
                     productType = ProductDatabase.none;
 
                     // The engine code is reduced by one before the switch, so case 0 means code 1.
                     // Codes 4, 7 and 12 map to nothing and fall to default.
-                    switch (*(int*)((byte*)object1 + 8) - 1)
+                    switch (*(int*)((byte*)position + 8) - 1)
                     {
                         case 0:
                             productType = ProductDatabase.mysql;
@@ -569,7 +569,7 @@ namespace Interlayer.Connections
                             break;
                     }
                     objList.Add(productType);
-                } while (object_db != null);
+                } while (nextPosition != null);
             }
             return objList;
         }
@@ -581,19 +581,19 @@ namespace Interlayer.Connections
         public unsafe List<ProductDatabase> GetCompatibilityQueryList()
         {
             ProductDatabase productType;
-            __POSITION* object_db;
+            __POSITION* nextPosition;
             List<ProductDatabase> objList = new List<ProductDatabase>();
-            object_db = *(__POSITION**)((byte*)Module1.ConnectionInfoGetQueryCompatibility(_pDBConnectionInfo) + 4);
-            if (object_db != null)
+            nextPosition = *(__POSITION**)((byte*)Module1.ConnectionInfoGetQueryCompatibility(_pDBConnectionInfo) + 4);
+            if (nextPosition != null)
             {
                 do
                 {
-                    __POSITION* object1 = object_db;
-                    object_db = *(__POSITION**)object1;
+                    __POSITION* position = nextPosition;
+                    nextPosition = *(__POSITION**)position;
 
                     productType = ProductDatabase.none;
 
-                    switch (*(int*)((byte*)object1 + 8) - 1)
+                    switch (*(int*)((byte*)position + 8) - 1)
                     {
                         case 0:
                             productType = ProductDatabase.mysql;
@@ -653,7 +653,7 @@ namespace Interlayer.Connections
                             break;
                     }
                     objList.Add(productType);
-                } while (object_db != null);
+                } while (nextPosition != null);
             }
             return objList;
         }

@@ -78,7 +78,7 @@ namespace Interlayer.Connections
         {
             // The native side stores the flag as a byte: 1 for true, 0 for false. m_SSLInfo must
             // be set first.
-            NativeMethods.SetSslUseAuthentication(m_SSLInfo, bUseAuthentication == true ? (byte)1 : (byte)0);
+            NativeMethods.SetSslUseAuthentication(m_SSLInfo, bUseAuthentication ? (byte)1 : (byte)0);
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace Interlayer.Connections
         public unsafe bool GetUseAuthentication()
         {
             // Any nonzero byte reads as true, not just 1.
-            return NativeMethods.GetSslUseAuthentication(m_SSLInfo) == 0 ? false : true;
+            return NativeMethods.GetSslUseAuthentication(m_SSLInfo) != 0;
         }
 
         /// <summary>

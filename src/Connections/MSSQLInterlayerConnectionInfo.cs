@@ -70,7 +70,7 @@ namespace Interlayer.Connections
         public override bool GetAuthentication()
         {
             // True only for SQL Server authentication; any other stored value reads as false.
-            return _authecationType == AuthType.SQLServerAuthentication ? true : false;
+            return _authecationType == AuthType.SQLServerAuthentication;
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace Interlayer.Connections
         {
             // False always maps to Windows authentication; no other value can be set through this
             // method.
-            _authecationType = bAuthecationType == true ? AuthType.SQLServerAuthentication : AuthType.WindowsAuthentication;
+            _authecationType = bAuthecationType ? AuthType.SQLServerAuthentication : AuthType.WindowsAuthentication;
         }
 
         /// <summary>

@@ -273,9 +273,7 @@ namespace Interlayer.Options
 
                     item.SubItems.Add(new string(Module1.VariantGetString(pValue)));
 
-                    bool pValueIsNull2 = Module1.VariantIsNull(pValue) != 0;
-
-                    item.SubItems.Add(ConditionAdded2String(filterConditionAdd, pValueIsNull2));
+                    item.SubItems.Add(ConditionAdded2String(filterConditionAdd, pValueIsNull));
                 }
                 while (nextPosition != null);
             }

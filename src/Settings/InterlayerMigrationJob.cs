@@ -118,7 +118,7 @@ namespace Interlayer.Settings
         /// </summary>
         public void OperationStop()
         {
-            if (m_BackWorker.WorkerSupportsCancellation == true)
+            if (m_BackWorker.WorkerSupportsCancellation)
             {
                  foreach(var item in m_settingsList)
                  {
