@@ -13,7 +13,7 @@ namespace Interlayer.Options
     {
         public delegate bool MessageEventHandler();
 
-        public delegate void RestoreOldTypeEventHandler(string p0);
+        public delegate void RestoreOldTypeEventHandler(string oldType);
 
         public new unsafe CFDFieldTypeMapping* m_pTypeMapping;
         public CILTreeElement m_pElementPrev;
@@ -99,13 +99,13 @@ namespace Interlayer.Options
         }
 
         [SpecialName]
-        protected void raise_RestoreOldType(string value0)
+        protected void raise_RestoreOldType(string oldType)
         {
             RestoreOldTypeEventHandler e = m_restoreOldTypeHandler;
 
             if (e != null)
             {
-                e(value0);
+                e(oldType);
             }
         }
 

@@ -131,11 +131,11 @@ namespace Interlayer.Settings
 
         [field: NonSerialized]
         public event CompleteEventHandler CompleteHandleEvent;
-        protected void raise_CompleteHandleEvent(object value0, EventArgs value1)
+        protected void raise_CompleteHandleEvent(object sender, EventArgs e)
         {
             if (CompleteHandleEvent != null)
             {
-                CompleteHandleEvent(value0, value1);
+                CompleteHandleEvent(sender, e);
             }
         }
 
